@@ -1,0 +1,11 @@
+namespace GooglePlayGames.BasicApi
+{
+	public class CommonTypesUtil
+	{
+		public static bool StatusIsSuccess (ResponseStatus status)
+		{
+			// Any status above zero counts as success; zero and negatives count as failure.
+			return status > 0;
+		}
+	}
+}

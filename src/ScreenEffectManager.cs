@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using telvivik.fluffyfall.game.ScoreSteps;
+
+/// <summary>
+/// Tints the screen-effect material from a ScoreStep and remembers the last one so a pause tint can
+/// be undone.
+/// </summary>
+public class ScreenEffectManager : MonoBehaviour
+{
+    public RawImage rawImage;
+    private ScoreStep currentStep;
+
+    public void Set(ScoreStep data)
+    {
+        rawImage.material.SetColor("_TintColor", data.ps2Color);
+        this.currentStep = data;
+    }
+
+    /// <summary>
+    /// Goes through Set, so the pause step overwrites currentStep and a later Resume reapplies the
+    /// pause tint, not the step that was active before.
+    /// </summary>
+    public void Pause(ScoreStep pauseValue)
+    {
+        Set(pauseValue);
+    }
+
+    public void Resume()
+    {
+        Set(currentStep);
+    }
+
+}

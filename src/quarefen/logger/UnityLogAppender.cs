@@ -1,0 +1,38 @@
+using log4net.Appender;
+using log4net.Core;
+using UnityEngine;
+using quarefen.utils;
+using quarefen.logger.console;
+
+namespace quarefen.logger{
+	public class UnityLogAppender : AppenderSkeleton{
+
+		public UnityLogAppender (){
+		}
+			
+		/// <summary>
+		/// Maps log4net levels onto the three console channels: all error-like levels to LogError,
+		/// Warn to LogWarning, everything else to Log.
+		/// </summary>
+		protected override void Append(LoggingEvent loggingEvent){
+			if (
+				loggingEvent.Level == log4net.Core.Level.Alert ||
+				loggingEvent.Level == log4net.Core.Level.Critical ||
+				loggingEvent.Level == log4net.Core.Level.Emergency ||
+				loggingEvent.Level == log4net.Core.Level.Fatal ||
+				loggingEvent.Level == log4net.Core.Level.Severe ||
+				loggingEvent.Level == log4net.Core.Level.Error
+			) {
+				Debug.LogError(loggingEvent.RenderedMessage);
+
+			} else if (
+				loggingEvent.Level == log4net.Core.Level.Warn
+			) {
+				Debug.LogWarning(loggingEvent.RenderedMessage);
+
+			} else {
+				Debug.Log(loggingEvent.RenderedMessage);
+			}
+		}
+	}
+}

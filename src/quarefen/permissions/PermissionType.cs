@@ -1,0 +1,10 @@
+namespace quarefen.permissions
+{
+	/// <summary>
+	/// Runtime permissions the app can request; camera is the only one.
+	/// </summary>
+	public enum PermissionType
+	{
+		CAMERA
+	}
+}

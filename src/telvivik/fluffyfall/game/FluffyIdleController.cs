@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using quarefen.tools.editortools;
+using UnityEngine;
+
+namespace telvivik.fluffyfall.game
+{
+    /// <summary>
+    /// Slows the body to rest while idle; enabled only in the Idle state.
+    /// </summary>
+    [RequireComponent(typeof(Rigidbody))]
+    public class FluffyIdleController : MonoBehaviour
+    {
+        #region Cache
+
+        Rigidbody fluffyRgbd;
+        Vector3 acceleration;
+        [SerializeField]
+        float timeToIdle;
+        [SerializeField]
+        List<Rigidbody> bones;
+
+        [SerializeField, Range(0, 10)]
+        public float idleDrag;
+
+
+        bool willStop;
+
+        #endregion
+
+        private void Awake()
+        {
+            fluffyRgbd = GetComponent<Rigidbody>();
+        }
+
+        void OnEnable()
+        {
+            // After a fatal hit, freeze instantly instead of easing out.
+            if (willStop)
+            {
+                fluffyRgbd.isKinematic = true;
+                fluffyRgbd.velocity = Vector3.zero;
+                fluffyRgbd.angularVelocity = Vector3.zero;
+                foreach (var bone in bones)
+                {
+                    bone.velocity = Vector3.zero;
+                    bone.angularVelocity = Vector3.zero;
+                }
+                willStop = false;
+            }
+            else
+            {
+                fluffyRgbd.drag = idleDrag;
+                bones.ForEach(b =>
+                {
+                    b.drag = idleDrag;
+                });
+            }
+        }
+        void OnDisable()
+        {
+
+
+        }
+
+        void FixedUpdate()
+        {
+            fluffyRgbd.velocity = Vector3.SmoothDamp(fluffyRgbd.velocity, Vector3.zero, ref acceleration, timeToIdle);
+            
+            foreach (var bone in bones)
+            {
+                // One shared acceleration ref is used for the body and all bones, so their damping
+                // influences each other.
+                bone.velocity = Vector3.SmoothDamp(bone.velocity, Vector3.zero, ref acceleration, timeToIdle);
+            }
+        }
+
+        /// <summary>
+        /// Takes effect on the next OnEnable, so call it before the Idle state is entered.
+        /// </summary>
+        public void StopFluffy()
+        {
+            willStop = true;
+        }
+    }
+}
