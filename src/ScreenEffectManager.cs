@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using telvivik.fluffyfall.game.ScoreSteps;
+using static telvivik.fluffyfall.game.ScoreSteps;
 
 /// <summary>
 /// Tints the screen-effect material from a ScoreStep and remembers the last one so a pause tint can

@@ -1,7 +1,6 @@
 using log4net.Appender;
 using log4net.Core;
 using UnityEngine;
-using quarefen.utils;
 using quarefen.logger.console;
 
 namespace quarefen.logger{

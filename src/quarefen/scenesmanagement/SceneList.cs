@@ -115,8 +115,11 @@ namespace quarefen.scenesmanagement {
 
 			private void OnSceneLoaded(Scene s, LoadSceneMode loadMode) {
 				// Matches by scene name, so this also fires for unrelated scenes loaded meanwhile;
-				// such a scene finds no item here.
+				// such a scene finds no item here and is passed over.
 				SceneItem item = sceneList.scenesToLoad.Find(si => (si.scene == s.name));
+				if (item == null) {
+					return;
+				}
 				if (item.isMainScene) {
 					SceneManager.SetActiveScene(s);
                 }

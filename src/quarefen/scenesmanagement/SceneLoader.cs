@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using quarefen.core;
 
 namespace quarefen.scenesmanagement {
 	/// <summary>

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace quarefen.tools {
+namespace quarefen.core {
 	public static class MonobehaviourTools {
 
 		/// <summary>

@@ -2,6 +2,7 @@
 using UnityEngine;
 
 using quarefen.core;
+using quarefen.scenesmanagement;
 using telvivik.fluffyfall.ui;
 using telvivik.fluffyfall.services.save;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using VoxelBusters.NativePlugins;
 
-namespace quarefen.talvetia.commons
+namespace quarefen.tools.networking
 {
     public class InternetConnectivityChecker : MonoBehaviour {
 

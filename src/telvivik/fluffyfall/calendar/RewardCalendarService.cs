@@ -1,6 +1,5 @@
 using quarefen.core;
 using quarefen.core.remote;
-using telvivik.fluffyfall.facebook;
 using telvivik.fluffyfall.remote;
 using telvivik.fluffyfall.services;
 using telvivik.fluffyfall.services.save;
@@ -73,7 +72,7 @@ namespace telvivik.fluffyfall.calendar
                     break;
                 case RewardCalendarData.RewardValue.Fluffy:
                 case RewardCalendarData.RewardValue.Shiny:
-                    saveService.Save.AddSkin(rewardValue.rewardedSkin, rewardValue.rewardValue == RewardCalendarData.RewardValue.Shiny, isOwnedByIAP: false);
+                    saveService.Save.AddSkin(rewardValue.rewardedSkin, rewardValue.rewardValue == RewardCalendarData.RewardValue.Shiny, isFromIAP: false);
                     break;
                 default:
                     // Relies on the numeric value of the enum being the gold amount.
@@ -83,7 +82,7 @@ namespace telvivik.fluffyfall.calendar
             }
             saveService.SaveGame((bool success) => {
                 Kilogger.Debug("Game Save after calendar collected");
-            }, cloudSave: true);
+            }, reportAchivements: true);
         }
 
         private RewardCalendarValue GenerateReward()

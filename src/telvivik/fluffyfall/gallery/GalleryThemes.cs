@@ -1,4 +1,3 @@
-using telvivik.fluffyfall.commons.ui;
 using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.themes;
 using System.Collections;

@@ -1,19 +1,13 @@
-using quarefen.analytics;
-using quarefen.analytics.lazymap;
 using quarefen.core;
 using quarefen.services.analytics;
-using quarefen.tools.extensions;
 using telvivik.fluffyfall.ads;
 using telvivik.fluffyfall.analytics;
 using telvivik.fluffyfall.data;
-using telvivik.fluffyfall.eventmanagement;
-using telvivik.fluffyfall.ftue;
 using telvivik.fluffyfall.game;
 using telvivik.fluffyfall.luckcards;
 using telvivik.fluffyfall.luckyspin;
 using telvivik.fluffyfall.rainbowday;
 using telvivik.fluffyfall.skins;
-using telvivik.fluffyfall.stages;
 using telvivik.fluffyfall.ui;
 using UnityEngine;
 using UnityEngine.UI;
@@ -162,6 +156,38 @@ namespace telvivik.fluffyfall.gatcha
         public void GlassFull()
         {
             machineAnimator.SetTrigger(FULL_GLASS);
+        }
+
+        /// <summary>
+        /// The draw: a random skin (never the previous prize, on a retry), granted and saved, the
+        /// price taken unless free. Returns whether it is new or newly shiny; the retry flags
+        /// remember what ReleaseFluffy must take back.
+        /// </summary>
+        public bool GlassClicked(out telvivik.fluffyfall.skins.Skin skin, bool free, out bool isNew, out bool isShiny, telvivik.fluffyfall.skins.Skin previous)
+        {
+            var saveService = quarefen.core.Services.GetService<SaveService>();
+            skin = quarefen.core.Services.GetService<telvivik.fluffyfall.services.RandomSkinService>().PickRandomSkin(out isShiny,
+                excludedSkins: previous != null ? new System.Collections.Generic.List<telvivik.fluffyfall.skins.Skin> { previous } : null);
+            isNew = !skin.IsOwned;
+            if (!free)
+            {
+                saveService.Save.RemoveGold(GATCHA_COST);
+            }
+            saveService.Save.RollGatcha();
+            bool isNewOrNewlyShiny = saveService.Save.AddSkin(skin, isShiny, false);
+            removefluffyWhenRetry = isNew;
+            removeShinynessWhenRetry = !isNew && isNewOrNewlyShiny;
+            Kilogger.Info("GATCHA :: WON " + skin.name + " NEW " + isNew + " SHINY " + isShiny + (free ? " FREE" : " PAID"));
+            saveService.SaveGame(b =>
+            {
+                Kilogger.Debug("SAVE AFTER GATCHA " + b);
+            });
+
+            // The glass drains as the fluffy comes out of it.
+            FullGlass = true;
+            appearanceController.SetSkin(skin);
+            machineAnimator.SetTrigger(TAPPED);
+            return isNewOrNewlyShiny;
         }
 
         public void OkClicked()

@@ -11,7 +11,6 @@ using quarefen.core;
 using quarefen.tools.networking;
 
 using telvivik.fluffyfall.ui;
-using telvivik.fluffyfall.ui.popups;
 using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.skins;

@@ -35,8 +35,8 @@ namespace telvivik.fluffyfall.luckcards
                             });
                         }
                         catch (Exception e) {
-                            Fenrora.Error(e);
-                            Fenrora.Error("SmThing went wrong on luck cards launch");
+                            Kilogger.Error(e);
+                            Kilogger.Error("SmThing went wrong on luck cards launch");
                             // The caller always gets an answer, even when the manager is missing
                             // from the loaded scene.
                             callback(SpinReward.error);
@@ -49,8 +49,8 @@ namespace telvivik.fluffyfall.luckcards
                 SceneManager.sceneLoaded += onSceneLoaded;
             }
             catch (Exception e) {
-                Fenrora.Error(e);
-                Fenrora.Error("SmThing went wrong on luck cards launch");
+                Kilogger.Error(e);
+                Kilogger.Error("SmThing went wrong on luck cards launch");
                 callback(SpinReward.error);
             }
         }

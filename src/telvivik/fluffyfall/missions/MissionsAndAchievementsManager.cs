@@ -14,6 +14,9 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Attribute = telvivik.fluffyfall.skins.Attribute;
+using MissionSave = telvivik.fluffyfall.services.save.v1_0_13.MissionSave;
+using MissionIteration = telvivik.fluffyfall.services.save.v1_0_13.MissionIteration;
+using Achievements = telvivik.fluffyfall.achievements.Achievements;
 
 #if (UNITY_IOS || UNITY_TVOS) && ( !UNITY_EDITOR )
 using UnityEngine.SocialPlatforms.GameCenter;

@@ -12,6 +12,8 @@ using VoxelBusters.NativePlugins;
 using VoxelBusters.Utility;
 using CrossPlatformNotification = VoxelBusters.NativePlugins.CrossPlatformNotification;
 using eNotificationRepeatInterval = VoxelBusters.NativePlugins.eNotificationRepeatInterval;
+using Reward = telvivik.fluffyfall.reward.Reward;
+using RewardsManager = telvivik.fluffyfall.reward.RewardsManager;
 
 namespace telvivik.fluffyfall.notifications
 {

@@ -65,7 +65,7 @@ namespace telvivik.fluffyfall.reward
         /// </summary>
         private void OnSpinRewardSet(luckyspin.SpinReward spinRward)
         {
-            if (spinRward == luckyspin.SpinReward.NOTHING)
+            if (spinRward == luckyspin.SpinReward.gatcha)
             {
                 return;
             }

@@ -147,7 +147,7 @@ namespace telvivik.fluffyfall.reward
 			doubleButton.gameObject.SetActive (false);
 			okButton.gameObject.SetActive (false);
 
-			if (reward == SpinReward.Fluffy)
+			if (reward == SpinReward.gatcha)
 			{
 				fluffyRewardGO.SetActive (true);
 

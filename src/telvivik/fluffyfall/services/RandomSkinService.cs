@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Rarity = telvivik.fluffyfall.skins.Rarity;
 
 namespace telvivik.fluffyfall.services
 {

@@ -23,6 +23,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.SocialPlatforms;
 using UnityEngine.UI;
+using Reward = telvivik.fluffyfall.reward.Reward;
+using RewardsManager = telvivik.fluffyfall.reward.RewardsManager;
 
 namespace telvivik.fluffyfall.ui
 {
@@ -789,7 +791,7 @@ namespace telvivik.fluffyfall.ui
             BigButton.BigButtonData modifiedData = timeToMissionButton;
 
             modifiedData.mainText = DataManager.Instance.Translation[modifiedData.mainText];
-            button.SetData(modifiedData);
+            button.SetData(modifiedData, null);
 
             StartCoroutine(UpdateRemainingTime(button,
                 MissionsAndAchievementsManager.Instance.TimeForNextMission - DateTime.UtcNow,
@@ -854,7 +856,7 @@ namespace telvivik.fluffyfall.ui
             var remainingGoldNeeded = GatchaManager.GATCHA_COST - saveService.Save.Gold;
             modifiedData.subText = DataManager.Instance.Translation.GetTranslation(modifiedData.subText, new string[] { remainingGoldNeeded.ToString() } );
 
-            button.SetData(modifiedData);
+            button.SetData(modifiedData, null);
         }
 
         private void SetupDailyRewardButton(BigButton button)
@@ -880,7 +882,7 @@ namespace telvivik.fluffyfall.ui
             BigButton.BigButtonData modifiedData = timeToReward;
 
             modifiedData.mainText = DataManager.Instance.Translation[modifiedData.mainText];
-            button.SetData(modifiedData);
+            button.SetData(modifiedData, null);
 
             StartCoroutine(UpdateRemainingTime(button,
                 dailyReward.AvailabilityTime - DateTime.UtcNow,
@@ -1170,7 +1172,7 @@ namespace telvivik.fluffyfall.ui
 
                 // A free spin discards the pending double-reward pointcut, because doubling makes
                 // no sense for it, and it opens the free gatcha without rebuilding the screen.
-                if (spinRward == SpinReward.free)
+                if (spinRward == SpinReward.gatcha)
                 {
                     //TRACK ANALYTICS - NO WIN
                     pointcutEvent = null; //PREVENT SENDING POINTCUT EVENT
@@ -1208,7 +1210,7 @@ namespace telvivik.fluffyfall.ui
         /// </summary>
         private void OnSpinRewardSet(SpinReward spinRward)
         {
-            if (spinRward == SpinReward.free)
+            if (spinRward == SpinReward.gatcha)
                 return;
 
             //ADD GOLD

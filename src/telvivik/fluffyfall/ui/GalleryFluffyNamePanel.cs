@@ -2,6 +2,7 @@ using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.skins;
 using UnityEngine;
 using UnityEngine.UI;
+using Rarity = telvivik.fluffyfall.skins.Rarity;
 
 namespace telvivik.fluffyfall.ui {
     public class GalleryFluffyNamePanel : MonoBehaviour {

@@ -1,16 +1,11 @@
 using DG.Tweening;
 using quarefen.core;
 using quarefen.talvetia.commons;
-using quarefen.toolbox.audio;
 using quarefen.tools.networking;
-using telvivik.commons;
-using telvivik.fluffyfall.commons.ui;
 using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.gallery;
 
 using telvivik.fluffyfall.iap;
-using telvivik.fluffyfall.manager;
-using telvivik.fluffyfall.save;
 using telvivik.fluffyfall.services;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.skins;
@@ -131,6 +126,7 @@ namespace telvivik.fluffyfall.ui
         public void Init()
         {
             Kilogger.Debug("INIT GALLERY");
+            saveService = Services.GetService<SaveService>();
 
             themesPanel.Init();
             UpdateCounters();

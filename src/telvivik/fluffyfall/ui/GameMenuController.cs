@@ -1,20 +1,15 @@
 using DG.Tweening;
 using telvivik.fluffyfall.challenges.ui;
 using telvivik.fluffyfall.data;
-using telvivik.fluffyfall.data.mode;
 using telvivik.fluffyfall.effects;
 using telvivik.fluffyfall.game;
-using telvivik.fluffyfall.gui;
-using telvivik.fluffyfall.player.data;
-using telvivik.fluffyfall.player.skins;
-using telvivik.fluffyfall.player.state;
-using telvivik.fluffyfall.services.events.core;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.skins;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using Attribute = telvivik.fluffyfall.skins.Attribute;
 
 namespace telvivik.fluffyfall.ui
 {

@@ -1,4 +1,3 @@
-using telvivik.fluffyfall.persistence.model;
 using telvivik.fluffyfall.services.save;
 using System.Collections;
 using UnityEngine;

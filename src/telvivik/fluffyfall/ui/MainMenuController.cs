@@ -160,7 +160,7 @@ namespace telvivik.fluffyfall.ui
         {
             if (mainMenuAnimator)
             {
-                Fenrora.Debug("DISPLAY MAIN MENU");
+                Kilogger.Debug("DISPLAY MAIN MENU");
                 gatchaButton.Button.interactable = true;
                 gatchaButton.Show();
                 calendarButton.Show();
@@ -190,7 +190,7 @@ namespace telvivik.fluffyfall.ui
 
         void HandleMoreGamesStatusChangedClassic(AdsAgency.MoreGamesStatus status)
         {
-            if(status == AdsAgency.MoreGamesStatus.UNAVAILABLE)
+            if(status == AdsAgency.MoreGamesStatus.NOT_AVAILABLE)
             {
                 ClassicMoreGamesButton.gameObject.SetActive(false);
                 ClassicMoreGamesTicker.SetActive(false);
@@ -215,7 +215,7 @@ namespace telvivik.fluffyfall.ui
 
         void HandleMoreGamesStatusChangedIphoneX(AdsAgency.MoreGamesStatus status)
         {
-            if(status == AdsAgency.MoreGamesStatus.UNAVAILABLE)
+            if(status == AdsAgency.MoreGamesStatus.NOT_AVAILABLE)
             {
                 IphoneXMoreGamesButton.gameObject.SetActive(false);
                 IphoneXMoreGamesTicker.SetActive(false);

@@ -1,6 +1,7 @@
 using DG.Tweening;
 using quarefen.core;
 using telvivik.fluffyfall.missions;
+using telvivik.fluffyfall.data;
 using UnityEngine;
 using UnityEngine.UI;
 

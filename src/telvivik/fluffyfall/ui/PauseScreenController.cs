@@ -1,6 +1,5 @@
 using DG.Tweening;
 using quarefen.core;
-using quarefen.services.ui;
 using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.effects;
 using telvivik.fluffyfall.services;

@@ -1,6 +1,4 @@
 using quarefen.core;
-using quarefen.services.ui;
-using telvivik.fluffyfall.services.admob;
 using telvivik.fluffyfall.services.save;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,7 +1,5 @@
 using System.Collections;
-using telvivik.fluffyfall.commons;
 using telvivik.fluffyfall.data;
-using telvivik.fluffyfall.data.loaders;
 using telvivik.fluffyfall.iap;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.missions;

@@ -1,9 +1,7 @@
-using com.adjust.sdk.raw;
 using System;
 using System.Collections.Generic;
 using DG.Tweening;
 using quarefen.talvetia.commons;
-using quarefen.tools.extensions;
 using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.game;
 using telvivik.fluffyfall.skins;

@@ -385,7 +385,7 @@ namespace telvivik.fluffyfall.challenges.ui
                         // The save is written before any screen changes, so the reward is kept
                         // even if the player leaves during the turnaround screen.
                         Model.Save.completed = true;
-                        saveService.Save.AddSkin(Model.RewardedSkin);
+                        saveService.Save.AddSkin(Model.RewardedSkin, Model.RewardedSkin.IsOwned, false);
                         saveService.SaveGame((bool success) =>
                         {
                             Kilogger.Debug("GAME SAVED AFTER REWARDED SHINY");

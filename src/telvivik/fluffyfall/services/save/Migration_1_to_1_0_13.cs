@@ -5,6 +5,9 @@ namespace telvivik.fluffyfall.services.save
     using System;
     using System.Collections.Generic;
     using UnityEngine;
+    using AchievementObjectiveSave = telvivik.fluffyfall.data.AchievementObjectiveSave;
+    using StepSave = telvivik.fluffyfall.data.StepSave;
+    using GlobalAchievementsObjectiveSave = telvivik.fluffyfall.data.GlobalAchievementsObjectiveSave;
 
     /// <summary>
     /// Reads the binary save of the older data types and copies it field by field into the current

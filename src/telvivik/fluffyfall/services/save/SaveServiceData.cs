@@ -111,10 +111,10 @@ namespace telvivik.fluffyfall.services.save
                         callback?.Invoke();
                     });
                     // SaveGlobal runs at once, before the fallback load finishes, so it writes the
-                    // content held at that moment, and the callback can be invoked twice, once
-                    // from each branch.
+                    // content held at that moment; the callback is left to the fallback load so it
+                    // is invoked once.
                     Kilogger.Warn("DATAMANAGER :: LOADGLOBALDATA :: NO GLOBAL DATA FOUND, TAKING DEFAULT");
-                    SaveGlobal(callback);
+                    SaveGlobal(null);
                 }
             });
         }

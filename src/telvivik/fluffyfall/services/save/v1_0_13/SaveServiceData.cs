@@ -8,6 +8,7 @@ using System.Linq;
 using telvivik.fluffyfall.achievements;
 using telvivik.fluffyfall.missions;
 using telvivik.fluffyfall.reward;
+using Achievements = telvivik.fluffyfall.achievements.Achievements;
 
 namespace telvivik.fluffyfall.services.save.v1_0_13
 {
@@ -652,6 +653,12 @@ namespace telvivik.fluffyfall.data
         public string id;
         public bool completed;
         public bool commited;
+        /// <summary>
+        /// Progress last reported to the platform in this session, so the same progress is not
+        /// reported twice.
+        /// </summary>
+        [NonSerialized]
+        public float LastReported;
     }
 }
 

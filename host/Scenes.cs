@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace host {
+	/// <summary>The scene builders, by scene name (Engine.SceneBuilders): what each scene holds when loaded.</summary>
+	public static class Scenes {
+		/// <summary>The scene loaded first.</summary>
+		public const string Boot = "Boot";
+
+		public static void Register() {
+			Engine.SceneBuilders[Boot] = scene => { };
+		}
+	}
+}
