@@ -28,8 +28,8 @@ namespace telvivik.fluffyfall.calendar
         private void OnEnable()
         {
             var lastPictime = System.DateTime.UtcNow.AddDays(lastPickInDays);
-            DataManager.Instance.Save.UpdateLastClaimDate(lastPictime);
-            DataManager.Instance.Save.SetRewardIndex(LastPickIndex);
+            quarefen.core.Services.GetService<telvivik.fluffyfall.services.save.SaveService>().Save.UpdateLastClaimDate(lastPictime);
+            quarefen.core.Services.GetService<telvivik.fluffyfall.services.save.SaveService>().Save.SetRewardIndex(LastPickIndex);
 
             manager.Show();
         }

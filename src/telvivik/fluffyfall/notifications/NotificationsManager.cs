@@ -9,7 +9,6 @@ using telvivik.fluffyfall.reward;
 using telvivik.fluffyfall.services.save;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
-using VoxelBusters.Utility;
 using CrossPlatformNotification = VoxelBusters.NativePlugins.CrossPlatformNotification;
 using eNotificationRepeatInterval = VoxelBusters.NativePlugins.eNotificationRepeatInterval;
 using Reward = telvivik.fluffyfall.reward.Reward;
