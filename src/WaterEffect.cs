@@ -72,7 +72,7 @@ public class WaterEffect : MonoBehaviour {
 
     public void SlideOut()
     {
-        DOTween.To( () => Slider, v => Slider = v, 0f, this.slideInTime ).OnComplete( () => Hide() );
+        DOTween.To( () => Slider, v => Slider = v, 0f, this.slideOutTime ).OnComplete( () => Hide() );
     }
 
     public IEnumerator UpdateMatTime()

@@ -18,7 +18,9 @@ namespace tests {
 			MethodInfo copy = type.GetMethod(method.Name, BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			object target = copy.IsStatic ? null : Activator.CreateInstance(type, true);
 			try {
-				copy.Invoke(target, null);
+				using (context.EnterContextualReflection()) {
+					copy.Invoke(target, null);
+				}
 			} catch (TargetInvocationException e) {
 				ExceptionDispatchInfo.Capture(e.InnerException).Throw();
 			}

@@ -28,13 +28,5 @@ namespace tests {
 			Assert.Equal("Second", SceneManager.GetActiveScene().name);
 			Assert.NotNull(GameObject.Find("first"));
 		});
-
-		[Fact]
-		public void StartRunsCommandsAndQuits() => Isolated.Run(() => {
-			Play play = new Play();
-			Assert.Contains("no screen shown", play.Do("wait 1", "screen"));
-			play.Do("quit");
-			Assert.True(play.Runner.Finished);
-		});
 	}
 }

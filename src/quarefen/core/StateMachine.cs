@@ -33,6 +33,7 @@ namespace quarefen.core {
 			}
 			currentState = state;
 			hasState = true;
+			Kilogger.Info(GetType().Name.ToUpper() + " :: ENTER STATE " + state);
 			IEnumerator routine = Call(state + ENTER_SUFFIX) as IEnumerator;
 			if (routine != null) {
 				enterCoroutine = StartCoroutine(routine);

@@ -123,6 +123,11 @@ namespace UnityEngine {
 		}
 
 		static Type Search(string name) {
+			// The assemblies loaded beside this one first: tests load the game anew in a load context of their own.
+			foreach (Assembly a in System.Runtime.Loader.AssemblyLoadContext.GetLoadContext(typeof(JsonUtility).Assembly).Assemblies) {
+				Type t = a.GetType(name);
+				if (t != null) return t;
+			}
 			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies()) {
 				Type t = a.GetType(name);
 				if (t != null) return t;

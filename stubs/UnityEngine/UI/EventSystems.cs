@@ -77,16 +77,17 @@ namespace UnityEngine.EventSystems {
 		/// <summary>The object the pointer is down on, or null.</summary>
 		public static GameObject Over { get { return over; } }
 
-		/// <summary>Shown: active, no disabled Canvas above it, and not faded out by CanvasGroups.</summary>
+		/// <summary>Shown: active, not scaled to nothing, no disabled Canvas above it, and not faded out by CanvasGroups.</summary>
 		public static bool IsShown(GameObject go) { return Visible(go, false); }
 
-		/// <summary>Reachable by the pointer: active, no disabled Canvas above it, every CanvasGroup above it blocks raycasts.</summary>
+		/// <summary>Reachable by the pointer: active, not scaled to nothing, no disabled Canvas above it, every CanvasGroup above it blocks raycasts.</summary>
 		public static bool IsHittable(GameObject go) { return Visible(go, true); }
 
 		static bool Visible(GameObject go, bool forHit) {
 			if (go == null || !go.activeInHierarchy) return false;
 			float alpha = 1f;
 			for (Transform t = go.transform; t != null; t = t.parent) {
+				if (t.localScale.x == 0f || t.localScale.y == 0f) return false;
 				Canvas canvas = t.GetComponent<Canvas>();
 				if (canvas != null && !canvas.enabled) return false;
 				CanvasGroup group = t.GetComponent<CanvasGroup>();

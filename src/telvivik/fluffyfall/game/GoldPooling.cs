@@ -41,7 +41,7 @@ public class GoldPooling : MonoBehaviour {
 
     // Lifecycle
     // ==================================================================
-    public void Start() {
+    public void Awake() {
         saveService = Services.GetService<SaveService>();
 
         for (int i = 0; i < goldStartNumber; i++) {

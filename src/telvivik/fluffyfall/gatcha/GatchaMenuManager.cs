@@ -238,6 +238,9 @@ namespace telvivik.fluffyfall.gatcha
             gatchaManager.Glass = 0;
             UIManager.Instance.TurnaroundScreen.PrepareFTUEGatchaUI(() =>
             {
+                // The first-run path ends here: later starts go through Loading to the main menu.
+                saveService.Global.content.FTUE = false;
+                saveService.SaveGlobal(() => Kilogger.Debug("GLOBAL SAVED AFTER FTUE GATCHA"));
                 ApplicationManager.Instance.LoadMainMenu();
             });
         }

@@ -36,7 +36,7 @@ namespace telvivik.fluffyfall.ui
 
         static string SHOW_BANNER = "ShowBanner";
 
-        public void Start()
+        public void Awake()
         {
             // The Animator must sit on this same GameObject; Show and Hide use it without a null
             // check.

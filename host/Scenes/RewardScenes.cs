@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace host {
+	public static class RewardScenes {
+		public static void Register() {
+
+		}
+	}
+}
