@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using quarefen.scenesmanagement;
 using quarefen.talvetia.commons;
@@ -188,7 +189,7 @@ namespace host {
 
 			GameObject world = SceneKit.Make("MainMenuWorld", null, typeof(MainMenuWorld));
 			GameObject fluffyParent = SceneKit.Make("fluffyParent", world.transform);
-			GameObject fluffy = Creature("Fluffy", fluffyParent.transform, typeof(FluffyWorldController), typeof(FluffyMainBehavior), typeof(Rigidbody), typeof(SphereCollider));
+			GameObject fluffy = Creature("Fluffy", world.transform, typeof(FluffyWorldController), typeof(FluffyMainBehavior), typeof(Rigidbody), typeof(SphereCollider));
 			FluffyMainBehavior hop = fluffy.GetComponent<FluffyMainBehavior>();
 			hop.JumpEvery = new Vector2(1f, 3f);
 			hop.JumpForce = 1.2f;
@@ -198,6 +199,14 @@ namespace host {
 			controller.Set("world", world.GetComponent<MainMenuWorld>());
 
 			GameObject settings = Screen("SettingsMenu", null, typeof(SettingsMenuController));
+			foreach (var button in new[] { Tuple.Create("fxButton", typeof(VolumeButton), 4), Tuple.Create("musicButton", typeof(VolumeButton), 4),
+				Tuple.Create("notificationButton", typeof(NotificationsButton), 2), Tuple.Create("controlsButton", typeof(ControlsButton), 2),
+				Tuple.Create("languageButton", typeof(LanguageButton), Enum.GetValues(typeof(Settings.Language)).Length) }) {
+				GameObject go = SceneKit.Make(button.Item1, settings.transform, typeof(Image), typeof(Button), button.Item2);
+				go.GetComponent(button.Item2).Set("button", go.GetComponent<Button>()).Set("images", new List<Sprite>(new Sprite[button.Item3]))
+					.Set("frontColors", new List<Color>(new Color[button.Item3])).Set("backColors", new List<Color>(new Color[button.Item3]));
+				settings.GetComponent<SettingsMenuController>().Set(button.Item1, go.GetComponent(button.Item2));
+			}
 			RainbowPopupManager rainbow = SceneKit.Make("RainbowPopup", null, typeof(Image), typeof(CanvasGroup), typeof(RainbowPopupManager)).GetComponent<RainbowPopupManager>();
 			GameObject rainbowDialog = SceneKit.Make("dialogChild", rainbow.transform, typeof(Canvas));
 			rainbow.Set("dialogChild", rainbowDialog);

@@ -42,7 +42,7 @@ namespace telvivik.fluffyfall.game
 			else instance = this;
 		}
 
-		void Start()
+		void OnEnable()
 		{
 			GameManager.Instance.OnScoreChanged += OnScoreChanged;
 			GameManager.Instance.OnGameInit += ResetScore;
