@@ -26,11 +26,11 @@ namespace tests {
 			}
 		}
 
-		/// <summary>Loads the project's assemblies and its packages from the test folder; xunit and the framework are shared.</summary>
+		/// <summary>Loads the project's assemblies and its packages (the BinaryFormatter's too: it caches types) from the test folder; xunit and the framework are shared.</summary>
 		class Context : AssemblyLoadContext {
 			protected override Assembly Load(AssemblyName name) {
 				string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-				if (name.Name.StartsWith("xunit") || name.Name.StartsWith("System") || name.Name.StartsWith("Microsoft") || !File.Exists(path)) {
+				if (name.Name.StartsWith("xunit") || name.Name.StartsWith("Microsoft") || !File.Exists(path)) {
 					return null;
 				}
 				return LoadFromAssemblyPath(path);

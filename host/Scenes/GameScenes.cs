@@ -160,7 +160,7 @@ namespace host {
 				GameObject big = Make(button, end.transform, typeof(Image), typeof(Button), typeof(BigButton));
 				endMenu.Set(button, big.GetComponent<BigButton>().Set("button", big.GetComponent<Button>()));
 			}
-			endMenu.Set("dailyRewardButtonData", Data("DAILY REWARD", "EVERY DAY")).Set("EarnGoldButtonData", Data("WIN GOLD", "WATCH AN AD"))
+			endMenu.Set("dailyRewardButtonData", Data("DAILY REWARD", "EVERY DAY")).Set("EarnGoldButtonData", Data("EARN A PRIZE", "WATCH AN AD"))
 				.Set("gatchaButton", Data("GATCHA", "GET A NEW FLUFFY")).Set("gatchaRainbowButton", Data("GATCHA", "GET A NEW FLUFFY"))
 				.Set("timeToReward", Data("DAILY REWARD", "AVAILABLE IN X")).Set("goldToGatcha", Data("GATCHA", "X GOLDS TO GATCHA"))
 				.Set("missionCompletionStatus", Data("", "")).Set("switchMissionButton", Data("SWITCH MISSION", "WATCH AN AD"))

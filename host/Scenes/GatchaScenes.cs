@@ -45,9 +45,9 @@ namespace host {
 			};
 		}
 
-		/// <summary>A lever the player holds down (press / release).</summary>
+		/// <summary>A lever the player holds down (press / release); its button shows it on screen.</summary>
 		static LongPressEventTrigger Lever(string name, Transform parent) {
-			return SceneKit.Add<LongPressEventTrigger>(name, parent);
+			return SceneKit.Make(name, parent, typeof(Image), typeof(Button), typeof(LongPressEventTrigger)).GetComponent<LongPressEventTrigger>();
 		}
 
 		static Button Labelled(string name, Transform parent) {

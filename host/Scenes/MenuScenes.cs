@@ -54,9 +54,9 @@ namespace host {
 		/// field `shownField`, holds the Canvas and the named UI fields (buttons, texts, objects) of the component.
 		/// </summary>
 		static T Overlay<T>(string name, Transform parent, string shownField, params string[] uiFields) where T : Component {
-			GameObject root = SceneKit.Make(name, parent, typeof(T));
+			GameObject root = SceneKit.Make(name + "Controller", parent, typeof(T));
 			T component = root.GetComponent<T>();
-			GameObject shown = SceneKit.Make(shownField, root.transform, typeof(Canvas));
+			GameObject shown = SceneKit.Make(name, root.transform, typeof(Canvas));
 			component.Set(shownField, shown);
 			Fill(component, shown.transform, uiFields);
 			return component;
@@ -141,13 +141,17 @@ namespace host {
 			GameObject camera = SceneKit.Make("UICamera", r, typeof(UICamera), typeof(AudioListener));
 			SceneKit.Make("Camera", camera.transform, typeof(Camera)).tag = "MainCamera";
 
-			RateMeUI rate = SceneKit.Make("RateMe", r, typeof(Image), typeof(CanvasGroup), typeof(RateMeUI)).GetComponent<RateMeUI>();
-			GameObject dialog = SceneKit.Make("dialogChild", rate.transform, typeof(Canvas));
+			RateMeUI rate = SceneKit.Make("RateMeController", r, typeof(Image), typeof(CanvasGroup), typeof(RateMeUI)).GetComponent<RateMeUI>();
+			GameObject dialog = SceneKit.Make("RateMe", rate.transform, typeof(Canvas));
 			rate.Set("dialogChild", dialog);
 			Fill(rate, dialog.transform, "storeButton", "cancelButton");
 
 			Overlay<BestScoreOverlayController>("BestScoreOverlay", r, "activationGO", "okButton", "shareButton", "scoreText", "buttonPanel");
-			Overlay<WinRewardScreenController>("WinRewardScreen", r, "activationGO", "okButton", "doubleButton", "buttonPanel", "goldRewardGO", "fluffyRewardGO");
+			WinRewardScreenController win = Overlay<WinRewardScreenController>("WinRewardScreen", r, "activationGO", "okButton", "doubleButton", "buttonPanel", "goldRewardGO", "fluffyRewardGO");
+			GoldEffect coins = SceneKit.Make("goldEffect", win.Get<GameObject>("goldRewardGO").transform, typeof(GoldEffect)).GetComponent<GoldEffect>();
+			coins.Set("GoldPrefab", Engine.Prefab("GoldPiece", piece => SceneKit.Make("coin", piece.transform, typeof(Image))));
+			Fill(coins, coins.transform, "goldText");
+			win.Set("goldEffect", coins);
 			LuckySpinScreenController spin = Overlay<LuckySpinScreenController>("LuckySpinScreen", r, "activationGO", "spinButton");
 			spin.Set("luckySpin", SceneKit.Make("luckySpin", spin.transform, typeof(LuckySpinManager)).GetComponent<LuckySpinManager>());
 
@@ -186,6 +190,10 @@ namespace host {
 			GameObject calendar = SceneKit.Make("calendarButton", m, typeof(Image), typeof(Button), typeof(RewardCalendarButton));
 			controller.Set("gatchaButton", gatcha.GetComponent<GatchaButton>()).Set("calendarButton", calendar.GetComponent<RewardCalendarButton>());
 			SceneKit.Make("gold", m, typeof(GoldMainMenuManager), typeof(Text));
+			MainMenuDailyReward daily = SceneKit.Make("dailyReward", m, typeof(Canvas), typeof(MainMenuDailyReward)).GetComponent<MainMenuDailyReward>();
+			Fill(daily, daily.transform, "rewardAvailableGO", "rewardUnavailableGO");
+			Fill(daily, daily.Get<GameObject>("rewardAvailableGO").transform, "useRewardButton");
+			Fill(daily, daily.Get<GameObject>("rewardUnavailableGO").transform, "remainingTimeText");
 
 			GameObject world = SceneKit.Make("MainMenuWorld", null, typeof(MainMenuWorld));
 			GameObject fluffyParent = SceneKit.Make("fluffyParent", world.transform);
@@ -207,8 +215,8 @@ namespace host {
 					.Set("frontColors", new List<Color>(new Color[button.Item3])).Set("backColors", new List<Color>(new Color[button.Item3]));
 				settings.GetComponent<SettingsMenuController>().Set(button.Item1, go.GetComponent(button.Item2));
 			}
-			RainbowPopupManager rainbow = SceneKit.Make("RainbowPopup", null, typeof(Image), typeof(CanvasGroup), typeof(RainbowPopupManager)).GetComponent<RainbowPopupManager>();
-			GameObject rainbowDialog = SceneKit.Make("dialogChild", rainbow.transform, typeof(Canvas));
+			RainbowPopupManager rainbow = SceneKit.Make("RainbowPopupController", null, typeof(Image), typeof(CanvasGroup), typeof(RainbowPopupManager)).GetComponent<RainbowPopupManager>();
+			GameObject rainbowDialog = SceneKit.Make("RainbowPopup", rainbow.transform, typeof(Canvas));
 			rainbow.Set("dialogChild", rainbowDialog);
 			Fill(rainbow, rainbowDialog.transform, "rainbowMessage", "rainbowConfirm", "dialogOk");
 			SceneKit.Wire(menu, world, settings, rainbow.gameObject);
@@ -220,13 +228,14 @@ namespace host {
 			Transform g = gallery.transform;
 			GalleryScreenController screen = gallery.GetComponent<GalleryScreenController>();
 			screen.Set("buyButton", SceneKit.Make("buyButton", g, typeof(Image), typeof(Button), typeof(BuyButton)).GetComponent<BuyButton>());
+			GameObject secondary = SceneKit.Make("secondaryBuyButton", g, typeof(Image), typeof(Button), typeof(BuySecondaryButton));
+			screen.Set("secondaryBuyButton", secondary.GetComponent<BuySecondaryButton>().Set("button", secondary.GetComponent<Button>()));
 			GalleryThemes themes = SceneKit.Make("themesPanel", g, typeof(GalleryThemes)).GetComponent<GalleryThemes>();
 			themes.Set("themesAsset", SceneKit.Asset<Themes>("Themes/Themes")).Set("themesParent", SceneKit.Make("themes", themes.transform).transform)
 				.Set("themeTemplate", Engine.Prefab("ThemePanel", root => { Fill(root.AddComponent<ThemePanel>(), root.transform, "themeName", "themeCount"); }).GetComponent<ThemePanel>());
 			screen.Set("themesPanel", themes);
 
 			GalleryWorldManager world = SceneKit.Make("GalleryWorld", null, typeof(GalleryWorldManager)).GetComponent<GalleryWorldManager>();
-			world.transform.position = new Vector3(0f, -20f, 0f);
 			GalleryItems items = SceneKit.Make("items", world.transform, typeof(GalleryItems)).GetComponent<GalleryItems>();
 			items.Set("itemsOffset", new Vector3(3f, 0f, 0f)).Set("itemTemplate", Engine.Prefab("GalleryItem", root => {
 				root.AddComponent<GalleryItem>();
@@ -236,7 +245,8 @@ namespace host {
 			}).GetComponent<GalleryItem>());
 			GalleryFluffiesPool pool = SceneKit.Make("pool", world.transform, typeof(GalleryFluffiesPool)).GetComponent<GalleryFluffiesPool>();
 			pool.Set("bufferSize", 5).Set("template", Engine.Prefab("GalleryFluffy", root => {
-				root.AddComponent<FluffyGalleryController>().Set("appearance", Creature("appearance", root.transform).GetComponent<FluffyAppearanceController>());
+				root.AddComponent<FluffyGalleryController>().Set("appearance", Creature("appearance", root.transform).GetComponent<FluffyAppearanceController>()
+					.Set("useGameMaterial", false).Set("useGalleryMaterial", true));
 				SceneKit.Wire(root);
 			}).GetComponent<FluffyGalleryController>());
 			world.Set("items", items).Set("pool", pool).Set("galleryscreencontroller", screen)
@@ -250,7 +260,6 @@ namespace host {
 		static void IntroScene() {
 			GameObject intro = SceneKit.Make("Intro", null, typeof(IntroController), typeof(Animator));
 			intro.GetComponent<Animator>().AddState(null, 0f, ScriptableObject.CreateInstance<EndIntroBehavior>(), "IntroEnd", 3f);
-			SceneKit.Make("IntroCamera", intro.transform, typeof(Camera));
 		}
 	}
 }

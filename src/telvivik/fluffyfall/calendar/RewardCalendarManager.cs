@@ -85,6 +85,8 @@ namespace telvivik.fluffyfall.calendar
         private void Close()
         {
             Hide();
+            // The main menu's gold counter reads the save only when told to.
+            FindObjectOfType<GoldMainMenuManager>()?.UpdateGold();
             Action closed = OnClosed;
             OnClaimed = null;
             OnClosed = null;

@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using quarefen.core;
+using telvivik.fluffyfall.intro;
+using telvivik.fluffyfall.services.save;
+using UnityEngine;
+using Xunit;
+
+namespace tests {
+	/// <summary>The start: splash chain and consent, the first run's intro, a later start to the main menu.</summary>
+	public class StartUpTests {
+		/// <summary>The states a machine entered, in order, from its log lines.</summary>
+		static string[] States(string log, string machine) {
+			return Regex.Matches(log, machine + " :: ENTER STATE (\\w+)").Select(m => m.Groups[1].Value).ToArray();
+		}
+
+		[Fact]
+		public void SplashWaitsForConsentThenRunsEachStateOnceAndSaves() => Isolated.Run(() => {
+			Play play = new Play();
+			string consent = play.Do("wait 8", "screen");
+			Assert.Contains("screen ConsentPopup", consent);
+			Assert.Equal(new[] { "InitData", "InitRemoteSettings", "LegalStep" }, States(play.Log, "SPLASHPROCESSNOCLOUD"));
+			play.Do("click acceptButton", "wait 3");
+			Assert.Equal(new[] { "InitData", "InitRemoteSettings", "LegalStep", "InitAds", "InitFB", "Authentication", "LoadSave", "InitIAP", "Over" },
+				States(play.Log, "SPLASHPROCESSNOCLOUD"));
+			Assert.True(File.Exists(Path.Combine(play.DataDir, "global_data.ff")));
+			Assert.True(File.Exists(Path.Combine(play.DataDir, "save_data1_0_13.ff")));
+			Assert.True(Services.GetService<SaveService>().Global.content.isEULAAccepted);
+		});
+
+		[Fact]
+		public void FirstStartPlaysTheIntroThenStartsTheFirstRun() => Isolated.Run(() => {
+			Play play = new Play(null, "--no-ads");
+			play.Do("wait 3", "click acceptButton", "wait 3");
+			Assert.Equal("FTUE", States(play.Log, "APPLICATIONMANAGER").Last());
+			Assert.NotNull(UnityEngine.Object.FindObjectOfType<IntroController>());
+			play.Do("wait 4");
+			Assert.Equal(new[] { "Startup", "Splash", "FTUE", "Game" }, States(play.Log, "APPLICATIONMANAGER"));
+			Assert.Null(UnityEngine.Object.FindObjectOfType<IntroController>());
+		});
+
+		/// <summary>A first start on a new data folder, up to the save, then the first run marked over in the global save.</summary>
+		static string AfterFirstRun(bool calendarClaimedToday) {
+			Play first = new Play(null, "--no-ads");
+			first.Do("wait 3", "click acceptButton", "wait 3");
+			SaveService saves = Services.GetService<SaveService>();
+			saves.Global.content.FTUE = false;
+			saves.SaveGlobal(() => { });
+			if (calendarClaimedToday) {
+				saves.Save.UpdateLastClaimDate(DateTime.Now);
+				saves.SaveGame(ok => { });
+			}
+			first.Do("quit");
+			return first.DataDir;
+		}
+
+		[Fact]
+		public void LaterStartGoesThroughLoadingToTheMainMenu() => Isolated.Run(() => {
+			Play later = new Play(AfterFirstRun(true), "--no-ads");
+			string menu = later.Do("wait 4", "screen");
+			Assert.Equal(new[] { "Startup", "Splash", "Loading", "Main" }, States(later.Log, "APPLICATIONMANAGER"));
+			Assert.DoesNotContain("ConsentPopup", menu);
+			foreach (string button in new[] { "playButton", "galleryButton", "settingsButton", "gatchaButton", "calendarButton" }) {
+				Assert.Contains("button " + button, menu);
+			}
+			Assert.Contains("text gold: 0 G", menu);
+			var fluffy = UnityEngine.Object.FindObjectOfType<telvivik.fluffyfall.world.FluffyWorldController>();
+			Assert.Equal(Services.GetService<SaveService>().Save.Skin, fluffy.Appearance.Skin);
+			SphereCollider body = fluffy.GetComponent<SphereCollider>();
+			float largest = 0f;
+			for (int i = 0; i < 300; i++) {
+				Engine.Step();
+				largest = Math.Max(largest, body.radius);
+			}
+			Assert.Equal(fluffy.GetComponent<FluffyMainBehavior>().JumpForce, largest);
+		});
+
+		[Fact]
+		public void ADueCalendarRewardIsClaimedBeforeTheMainMenu() => Isolated.Run(() => {
+			Play later = new Play(AfterFirstRun(false), "--no-ads");
+			string calendar = later.Do("wait 4", "screen");
+			Assert.Contains("screen Calendar", calendar);
+			Assert.Contains("text rewardText: 20 G", calendar);
+			Assert.DoesNotContain("screen MainMenu", calendar);
+			string reward = later.Do("click claimButton", "wait 3", "screen");
+			Assert.Contains("button okButton", reward);
+			string menu = later.Do("click okButton", "wait 1", "screen");
+			Assert.Contains("text gold: 20 G", menu);
+			SaveService saves = Services.GetService<SaveService>();
+			Assert.Equal(20, saves.Save.Gold);
+			Assert.Equal(0, saves.Save.LastRewardIndex);
+			Assert.Equal(DateTime.Now.Date, saves.Save.LastClaimDate.Date);
+		});
+	}
+}
