@@ -30,7 +30,7 @@ namespace host {
 	/// The UI, game and gatcha scene lists load Single, so what must live across them sits under a root whose own
 	/// component keeps it (DontDestroyOnLoad): the services under ApplicationManager, the shared UI under AudioManager.
 	/// </summary>
-	public static class MenuScenes {
+	public static partial class MenuScenes {
 		public const string Utils = "Utils", MainMenu = "MainMenu", Gallery = "Gallery", Intro = "Intro", Calendar = "Calendar";
 
 		public static void Register() {
@@ -43,7 +43,7 @@ namespace host {
 		}
 
 		/// <summary>A screen hidden through its Canvas: a Canvas with its CanvasGroup and the given components.</summary>
-		static GameObject Screen(string name, Transform parent, params Type[] components) {
+		internal static GameObject Screen(string name, Transform parent, params Type[] components) {
 			GameObject go = SceneKit.Make(name, parent, typeof(Canvas), typeof(CanvasGroup));
 			foreach (Type t in components) go.AddComponent(t);
 			return go;
@@ -53,7 +53,7 @@ namespace host {
 		/// An overlay that shows itself by turning on (or scaling up) one child: that child, named and set as the
 		/// field `shownField`, holds the Canvas and the named UI fields (buttons, texts, objects) of the component.
 		/// </summary>
-		static T Overlay<T>(string name, Transform parent, string shownField, params string[] uiFields) where T : Component {
+		internal static T Overlay<T>(string name, Transform parent, string shownField, params string[] uiFields) where T : Component {
 			GameObject root = SceneKit.Make(name + "Controller", parent, typeof(T));
 			T component = root.GetComponent<T>();
 			GameObject shown = SceneKit.Make(name, root.transform, typeof(Canvas));
@@ -63,7 +63,7 @@ namespace host {
 		}
 
 		/// <summary>Creates each named UI field of the component under the parent: a Button, a Text or a plain object.</summary>
-		static void Fill(Component component, Transform parent, params string[] fields) {
+		internal static void Fill(Component component, Transform parent, params string[] fields) {
 			foreach (string field in fields) {
 				Type type = null;
 				for (Type t = component.GetType(); type == null && t != null; t = t.BaseType) {
@@ -76,7 +76,7 @@ namespace host {
 		}
 
 		/// <summary>A creature: its look (on a body mesh), for the main menu, the reveal or the gallery.</summary>
-		static GameObject Creature(string name, Transform parent, params Type[] components) {
+		internal static GameObject Creature(string name, Transform parent, params Type[] components) {
 			GameObject fluffy = SceneKit.Make(name, parent, typeof(FluffyAppearanceController));
 			foreach (Type t in components) fluffy.AddComponent(t);
 			SceneKit.Make("body", fluffy.transform, typeof(SkinnedMeshRenderer));
@@ -147,16 +147,10 @@ namespace host {
 			Fill(rate, dialog.transform, "storeButton", "cancelButton");
 
 			Overlay<BestScoreOverlayController>("BestScoreOverlay", r, "activationGO", "okButton", "shareButton", "scoreText", "buttonPanel");
-			WinRewardScreenController win = Overlay<WinRewardScreenController>("WinRewardScreen", r, "activationGO", "okButton", "doubleButton", "buttonPanel", "goldRewardGO", "fluffyRewardGO");
-			GoldEffect coins = SceneKit.Make("goldEffect", win.Get<GameObject>("goldRewardGO").transform, typeof(GoldEffect)).GetComponent<GoldEffect>();
-			coins.Set("GoldPrefab", Engine.Prefab("GoldPiece", piece => SceneKit.Make("coin", piece.transform, typeof(Image))));
-			Fill(coins, coins.transform, "goldText");
-			win.Set("goldEffect", coins);
-			LuckySpinScreenController spin = Overlay<LuckySpinScreenController>("LuckySpinScreen", r, "activationGO", "spinButton");
-			spin.Set("luckySpin", SceneKit.Make("luckySpin", spin.transform, typeof(LuckySpinManager)).GetComponent<LuckySpinManager>());
-
+			RewardScreens(r);
 			GameObject turnaround = Screen("TurnaroundScreen", r, typeof(TurnaroundScreenController));
 			turnaround.GetComponent<TurnaroundScreenController>().Set("fluffy", Creature("fluffy", turnaround.transform).GetComponent<FluffyAppearanceController>());
+			Tools(r);
 			SceneKit.Wire(root);
 		}
 
@@ -179,7 +173,7 @@ namespace host {
 			return template.GetComponent<Popup>();
 		}
 
-		static T Get<T>(this Component c, string field) { return (T)SceneKit.Get(c, field); }
+		internal static T Get<T>(this Component c, string field) { return (T)SceneKit.Get(c, field); }
 
 		static void MainMenuScene() {
 			GameObject menu = Screen("MainMenu", null, typeof(MainMenuController));
@@ -206,54 +200,9 @@ namespace host {
 			world.GetComponent<MainMenuWorld>().Set("fluffyWorld", fluffy.GetComponent<FluffyWorldController>()).Set("fluffyParent", fluffyParent);
 			controller.Set("world", world.GetComponent<MainMenuWorld>());
 
-			GameObject settings = Screen("SettingsMenu", null, typeof(SettingsMenuController));
-			foreach (var button in new[] { Tuple.Create("fxButton", typeof(VolumeButton), 4), Tuple.Create("musicButton", typeof(VolumeButton), 4),
-				Tuple.Create("notificationButton", typeof(NotificationsButton), 2), Tuple.Create("controlsButton", typeof(ControlsButton), 2),
-				Tuple.Create("languageButton", typeof(LanguageButton), Enum.GetValues(typeof(Settings.Language)).Length) }) {
-				GameObject go = SceneKit.Make(button.Item1, settings.transform, typeof(Image), typeof(Button), button.Item2);
-				go.GetComponent(button.Item2).Set("button", go.GetComponent<Button>()).Set("images", new List<Sprite>(new Sprite[button.Item3]))
-					.Set("frontColors", new List<Color>(new Color[button.Item3])).Set("backColors", new List<Color>(new Color[button.Item3]));
-				settings.GetComponent<SettingsMenuController>().Set(button.Item1, go.GetComponent(button.Item2));
-			}
-			RainbowPopupManager rainbow = SceneKit.Make("RainbowPopupController", null, typeof(Image), typeof(CanvasGroup), typeof(RainbowPopupManager)).GetComponent<RainbowPopupManager>();
-			GameObject rainbowDialog = SceneKit.Make("RainbowPopup", rainbow.transform, typeof(Canvas));
-			rainbow.Set("dialogChild", rainbowDialog);
-			Fill(rainbow, rainbowDialog.transform, "rainbowMessage", "rainbowConfirm", "dialogOk");
-			SceneKit.Wire(menu, world, settings, rainbow.gameObject);
-		}
-
-		/// <summary>The gallery screen and its 3D world, as far as its Init needs them.</summary>
-		static void GalleryScene() {
-			GameObject gallery = Screen("Gallery", null, typeof(GalleryScreenController));
-			Transform g = gallery.transform;
-			GalleryScreenController screen = gallery.GetComponent<GalleryScreenController>();
-			screen.Set("buyButton", SceneKit.Make("buyButton", g, typeof(Image), typeof(Button), typeof(BuyButton)).GetComponent<BuyButton>());
-			GameObject secondary = SceneKit.Make("secondaryBuyButton", g, typeof(Image), typeof(Button), typeof(BuySecondaryButton));
-			screen.Set("secondaryBuyButton", secondary.GetComponent<BuySecondaryButton>().Set("button", secondary.GetComponent<Button>()));
-			GalleryThemes themes = SceneKit.Make("themesPanel", g, typeof(GalleryThemes)).GetComponent<GalleryThemes>();
-			themes.Set("themesAsset", SceneKit.Asset<Themes>("Themes/Themes")).Set("themesParent", SceneKit.Make("themes", themes.transform).transform)
-				.Set("themeTemplate", Engine.Prefab("ThemePanel", root => { Fill(root.AddComponent<ThemePanel>(), root.transform, "themeName", "themeCount"); }).GetComponent<ThemePanel>());
-			screen.Set("themesPanel", themes);
-
-			GalleryWorldManager world = SceneKit.Make("GalleryWorld", null, typeof(GalleryWorldManager)).GetComponent<GalleryWorldManager>();
-			GalleryItems items = SceneKit.Make("items", world.transform, typeof(GalleryItems)).GetComponent<GalleryItems>();
-			items.Set("itemsOffset", new Vector3(3f, 0f, 0f)).Set("itemTemplate", Engine.Prefab("GalleryItem", root => {
-				root.AddComponent<GalleryItem>();
-				root.AddComponent<ScaleOnDistance>();
-				root.AddComponent<ItemDisplay>();
-				SceneKit.Wire(root);
-			}).GetComponent<GalleryItem>());
-			GalleryFluffiesPool pool = SceneKit.Make("pool", world.transform, typeof(GalleryFluffiesPool)).GetComponent<GalleryFluffiesPool>();
-			pool.Set("bufferSize", 5).Set("template", Engine.Prefab("GalleryFluffy", root => {
-				root.AddComponent<FluffyGalleryController>().Set("appearance", Creature("appearance", root.transform).GetComponent<FluffyAppearanceController>()
-					.Set("useGameMaterial", false).Set("useGalleryMaterial", true));
-				SceneKit.Wire(root);
-			}).GetComponent<FluffyGalleryController>());
-			world.Set("items", items).Set("pool", pool).Set("galleryscreencontroller", screen)
-				.Set("dragManager", SceneKit.Make("dragManager", world.transform, typeof(GalleryDrag)).GetComponent<GalleryDrag>().Set("items", items))
-				.Set("controlPanel", SceneKit.Make("controlPanel", g, typeof(Image), typeof(GalleryControlPanel)).GetComponent<GalleryControlPanel>());
-			screen.Set("galleryWorld", world);
-			SceneKit.Wire(gallery, world.gameObject);
+			GameObject settings = SettingsScreen();
+			GameObject rainbow = RainbowPopup();
+			SceneKit.Wire(menu, world, settings, rainbow);
 		}
 
 		/// <summary>The first-run intro: its animation's last state ends the intro when left.</summary>
