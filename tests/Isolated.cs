@@ -10,6 +10,12 @@ namespace tests {
 	/// game's static state (singletons, services) starts empty for each test, as in a new process.
 	/// </summary>
 	public static class Isolated {
+		/// <summary>A value handed from one isolated run to the next (such as a data folder for a second start).</summary>
+		public static string Carried {
+			get { return (string)AppDomain.CurrentDomain.GetData("tests.carried"); }
+			set { AppDomain.CurrentDomain.SetData("tests.carried", value); }
+		}
+
 		public static void Run(Action body) {
 			Context context = new Context();
 			Assembly tests = context.LoadFromAssemblyPath(typeof(Isolated).Assembly.Location);

@@ -13,7 +13,7 @@ namespace host {
 	/// fire steps), and "GameUI", the HUD and the end screen. The tube and coin templates are prefabs; the tube is
 	/// loadable at "Prefabs/Tube" for the gameplay setups' tube entries.
 	/// </summary>
-	public static class GameScenes {
+	public static partial class GameScenes {
 		const float TubeLength = 40f;
 
 		public static void Register() {
@@ -166,6 +166,7 @@ namespace host {
 				.Set("missionCompletionStatus", Data("", "")).Set("switchMissionButton", Data("SWITCH MISSION", "WATCH AN AD"))
 				.Set("missionCompleteButton", Data("MISSION COMPLETE", "CLAIM")).Set("mewMissionButton", Data("NEW MISSION", "WATCH AN AD"))
 				.Set("timeToMissionButton", Data("NEW MISSION", "AVAILABLE IN X"));
+			ChallengeHUD(h);
 			Wire(hud, end);
 		}
 	}

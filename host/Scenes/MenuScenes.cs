@@ -39,7 +39,7 @@ namespace host {
 			Engine.SceneBuilders[MainMenu] = scene => MainMenuScene();
 			Engine.SceneBuilders[Gallery] = scene => GalleryScene();
 			Engine.SceneBuilders[Intro] = scene => IntroScene();
-			Engine.SceneBuilders[Calendar] = scene => SceneKit.Wire(Screen("Calendar", null, typeof(RewardCalendarManager)));
+			Engine.SceneBuilders[Calendar] = scene => CalendarScene();
 		}
 
 		/// <summary>A screen hidden through its Canvas: a Canvas with its CanvasGroup and the given components.</summary>
