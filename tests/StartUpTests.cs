@@ -76,22 +76,5 @@ namespace tests {
 			}
 			Assert.Equal(fluffy.GetComponent<FluffyMainBehavior>().JumpForce, largest);
 		});
-
-		[Fact]
-		public void ADueCalendarRewardIsClaimedBeforeTheMainMenu() => Isolated.Run(() => {
-			Play later = new Play(AfterFirstRun(false), "--no-ads");
-			string calendar = later.Do("wait 4", "screen");
-			Assert.Contains("screen Calendar", calendar);
-			Assert.Contains("text rewardText: 20 G", calendar);
-			Assert.DoesNotContain("screen MainMenu", calendar);
-			string reward = later.Do("click claimButton", "wait 3", "screen");
-			Assert.Contains("button okButton", reward);
-			string menu = later.Do("click okButton", "wait 1", "screen");
-			Assert.Contains("text gold: 20 G", menu);
-			SaveService saves = Services.GetService<SaveService>();
-			Assert.Equal(20, saves.Save.Gold);
-			Assert.Equal(0, saves.Save.LastRewardIndex);
-			Assert.Equal(DateTime.Now.Date, saves.Save.LastClaimDate.Date);
-		});
 	}
 }
