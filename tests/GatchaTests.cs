@@ -110,7 +110,7 @@ namespace tests {
 			Assert.Contains("APPLICATIONMANAGER :: ENTER STATE Game", play.Log);
 		});
 
-		[Fact(Skip = "the LuckCard scene comes with the lucky cards (end-screen rewards)")]
+		[Fact]
 		public void NotEnoughGoldEarnsGoldWithTheLuckyCards() => Isolated.Run(() => {
 			// The ad stand-in is made once a process (the game keeps its SDK object in a static), so this start goes on
 			// to the main menu itself instead of starting again.

@@ -94,6 +94,7 @@ namespace host {
 			GameObject steps = Make("ScoreStepsManager", null, typeof(ScoreStepsManager));
 			steps.GetComponent<ScoreStepsManager>().Set("scoreSteps", Asset<ScoreSteps>("Gameplay/ScoreSteps"));
 			GameObject flames = Make("AmbianceFlammes", null, typeof(AmbianceFlammesManager));
+			MenuScenes.Shadow(manager.transform, fluffy);
 			Wire(manager, tubes.gameObject, gold.gameObject, steps, flames);
 		}
 
@@ -137,12 +138,17 @@ namespace host {
 			water.GetComponent<WaterEffect>().Set("rawImage", water).Set("slideOutTime", 0.3f)
 				.Set("normal0", new Color(0.1f, 0.4f, 0.8f, 1f)).Set("normal1", new Color(0.2f, 0.6f, 1f, 1f))
 				.Set("challenge0", new Color(0.4f, 0.1f, 0.6f, 1f)).Set("challenge1", new Color(0.6f, 0.3f, 0.9f, 1f));
-			RawImage tint = Effect("screenEffect", h, typeof(ScreenEffectManager));
+			RawImage tint = Effect("screenEffect", h, typeof(ScreenEffectManager), typeof(VignettingDebugStart));
 			tint.GetComponent<ScreenEffectManager>().rawImage = tint;
+			// The mission banner (its texts, the in-run counter shown while progressing) and the mission-complete banner.
+			MissionStartGameUI mission = Make("missionUI", h, typeof(Animator), typeof(MissionStartGameUI)).GetComponent<MissionStartGameUI>();
+			MenuScenes.Fill(mission, mission.transform, "missionText", "progressText", "objectiveText", "ingameProgressGO");
+			MenuScenes.Fill(mission, mission.Get<GameObject>("ingameProgressGO").transform, "ingameProgressText", "ingameObjectiveText");
+			mission.Set("missionCompletePanel", Make("missionCompletePanel", mission.transform, typeof(Animator), typeof(BestScorePanelManager)).GetComponent<BestScorePanelManager>());
 			hud.GetComponent<GameMenuController>()
 				.Set("gameMenuAnimator", hud.GetComponent<Animator>())
 				.Set("hintPanel", Make("hintPanel", h, typeof(Animator)))
-				.Set("missionUI", Make("missionUI", h, typeof(Animator), typeof(MissionStartGameUI)).GetComponent<MissionStartGameUI>())
+				.Set("missionUI", mission)
 				.Set("bestScoreBanner", Make("bestScoreBanner", h, typeof(Animator), typeof(BestScorePanelManager)).GetComponent<BestScorePanelManager>())
 				.Set("fireManager", fire.GetComponent<ScoreFlammesManager>())
 				.Set("pausePanel", pause.GetComponent<PauseScreenController>())
@@ -155,10 +161,15 @@ namespace host {
 				.Set("addGoldAnimationTime", 0.05f);
 
 			GameObject end = Screen("EndMenu", null, typeof(Animator), typeof(AudioSource), typeof(EndMenuController));
-			EndMenuController endMenu = end.GetComponent<EndMenuController>().Set("endMenuAnimator", end.GetComponent<Animator>());
+			EndMenuController endMenu = end.GetComponent<EndMenuController>().Set("endMenuAnimator", end.GetComponent<Animator>())
+				.Set("buttonAnimationTime", 0.2f).Set("buttonStartAnimationDelay", 0.3f).Set("secondaryButtonDelay", 0.2f);
 			foreach (string button in new[] { "mainBigButton", "secondaryBigButton", "mainMissionBigButton", "secondaryMissionBigButton" }) {
 				GameObject big = Make(button, end.transform, typeof(Image), typeof(Button), typeof(BigButton));
 				endMenu.Set(button, big.GetComponent<BigButton>().Set("button", big.GetComponent<Button>()));
+				// Only the mission buttons show a progress bar.
+				GameObject bar = Make("progressBar", big.transform);
+				MenuScenes.Fill(big.GetComponent<BigButton>(), bar.transform, "progressionText", "objectiveText");
+				bar.SetActive(button.Contains("Mission"));
 			}
 			endMenu.Set("dailyRewardButtonData", Data("DAILY REWARD", "EVERY DAY")).Set("EarnGoldButtonData", Data("EARN A PRIZE", "WATCH AN AD"))
 				.Set("gatchaButton", Data("GATCHA", "GET A NEW FLUFFY")).Set("gatchaRainbowButton", Data("GATCHA", "GET A NEW FLUFFY"))

@@ -41,6 +41,8 @@ namespace host {
 					.Set("gold", SceneKit.Add<Text>("gold", ui))
 					.Set("goldRemovalAnimationSpeed", 0.01f)
 					.Set("leverAnimationCurve", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
+				MenuScenes.GatchaEffects(machine.transform);
+				MenuScenes.RainbowButton(ui);
 				SceneKit.Wire(machine, menu);
 			};
 		}

@@ -98,6 +98,7 @@ namespace host {
 			GameObject data = SceneKit.Make("DataManager", null, typeof(DataManager));
 			data.GetComponent<DataManager>().Set("skins", SceneKit.Asset<telvivik.fluffyfall.skins.FluffiesSkins>("Skins/FluffiesSkins"));
 			GameObject iap = SceneKit.Make("IAPManager", null, typeof(IAPManager));
+			iap.GetComponent<IAPManager>().Set("isIAPActivated", true);
 
 			GameObject loading = SceneKit.Make("LoadingScreen", null, typeof(LoadingScreenController));
 			Image splash = SceneKit.Make("splash", loading.transform, typeof(Canvas), typeof(Image)).GetComponent<Image>();
@@ -151,6 +152,8 @@ namespace host {
 			GameObject turnaround = Screen("TurnaroundScreen", r, typeof(TurnaroundScreenController));
 			turnaround.GetComponent<TurnaroundScreenController>().Set("fluffy", Creature("fluffy", turnaround.transform).GetComponent<FluffyAppearanceController>());
 			Tools(r);
+			RainbowPopup(r);
+			Sound(root.GetComponent<AudioManager>());
 			SceneKit.Wire(root);
 		}
 
@@ -201,8 +204,7 @@ namespace host {
 			controller.Set("world", world.GetComponent<MainMenuWorld>());
 
 			GameObject settings = SettingsScreen();
-			GameObject rainbow = RainbowPopup();
-			SceneKit.Wire(menu, world, settings, rainbow);
+			SceneKit.Wire(menu, world, settings);
 		}
 
 		/// <summary>The first-run intro: its animation's last state ends the intro when left.</summary>

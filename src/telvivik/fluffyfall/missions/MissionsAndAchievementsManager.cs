@@ -397,6 +397,7 @@ namespace telvivik.fluffyfall.missions
 		{
 			OnFireLevelInternal = null;
 			OnFluffyRotationInternal = null;
+			OnDistanceFallInternal = null;
 			Mission_OnGameEndInternal = null;
 			Mission_OnGameStartInternal = null;
 			Mission_OnGatherGoldInternal = null;

@@ -79,17 +79,14 @@ namespace telvivik.fluffyfall.services
 
         public TimeSpan TimeToRestoreLifes { get; set; }
         /// <summary>
-        /// Minutes until the next try, kept at least 1; only the Minutes part of each span is used,
-        /// so the hours are dropped.
+        /// Minutes until the next try, kept at least 1 and at most the whole restore delay.
         /// </summary>
         public int TimeToNextTry {
             get {
                 var saveService = Services.GetService<SaveService>();
                 var nextTry = TimeToRestoreLifes -
                           ( DateTime.Now - saveService.Save.LastChallengeDatetime );
-                // A span of 60 minutes or more has Minutes 0, which makes the upper bound below
-                // the lower bound of 1.
-                return Mathf.Clamp( nextTry.Minutes, 1, TimeToRestoreLifes.Minutes );
+                return Mathf.Clamp( (int)nextTry.TotalMinutes, 1, (int)TimeToRestoreLifes.TotalMinutes );
             }
         }
 

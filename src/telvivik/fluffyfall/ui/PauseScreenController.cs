@@ -54,6 +54,7 @@ namespace telvivik.fluffyfall.ui
         {
             changed = true;
             saveService.Global.content.settings.MusicLevel = musicLevel;
+            AudioManager.Instance.SetMusicLevel(musicLevel);
         }
 
         private void ControlButton_OnStateChanged(Settings.Control controls)
@@ -66,6 +67,7 @@ namespace telvivik.fluffyfall.ui
         {
             changed = true;
             saveService.Global.content.settings.FxLevel = fxLevel;
+            AudioManager.Instance.SetFxLevel(fxLevel);
         }
 
         protected override void DoShow()

@@ -322,12 +322,14 @@ namespace telvivik.fluffyfall.ui
         {
             changed = true;
             saveService.Global.content.settings.MusicLevel = musicLevel;
+            AudioManager.Instance.SetMusicLevel(musicLevel);
         }
 
         void FxButton_OnStateChanged(Settings.SoundLevel fxLevel)
         {
             changed = true;
             saveService.Global.content.settings.FxLevel = fxLevel;
+            AudioManager.Instance.SetFxLevel(fxLevel);
         }
 
         void NotificationsButton_OnStateChanged(Settings.Notifications newState)
