@@ -133,7 +133,7 @@ namespace telvivik.fluffyfall.gatcha
             if (FullGlass)
             {
                 // Drains at 4 per second, so a full glass empties in about 0.25 s; FullGlass is
-                // only ever cleared here, never set.
+                // set by the draw and cleared by OK.
                 Glass = Mathf.Clamp(Glass - Time.deltaTime * 4, 0, 1);
             }
 
