@@ -12,8 +12,7 @@ namespace tests {
 
 		/// <summary>A first start up to the save, the first run marked over, the last claim set (index -1 and a day ago is a new save's); returns the data folder.</summary>
 		static string Ready(int lastIndex, DateTime lastClaim, bool ownAllSkins = false) {
-			Play first = new Play(null, "--no-ads");
-			first.Do("wait 3", "click acceptButton", "wait 3");
+			Play first = Play.Consented("--no-ads");
 			Saves.Global.content.FTUE = false;
 			Saves.SaveGlobal(() => { });
 			Saves.Save.SetRewardIndex(lastIndex);

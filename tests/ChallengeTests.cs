@@ -19,11 +19,8 @@ namespace tests {
 
 		/// <summary>A first start, the player having then played that many runs; its data folder is carried to the next start.</summary>
 		static void Ready(int games) {
-			Play first = new Play(null, "--no-ads");
-			first.Do("wait 3", "click acceptButton", "wait 3");
-			Saves.Global.content.FTUE = false;
-			Saves.SaveGlobal(() => { });
-			Saves.Save.UpdateLastClaimDate(DateTime.Now);
+			Play first = Play.Consented("--no-ads");
+			Play.FirstRunOver();
 			for (int i = 0; i < games; i++) Saves.Save.AddGamePlayed();
 			Saves.SaveGame(ok => { });
 			first.Do("quit");

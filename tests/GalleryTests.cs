@@ -18,8 +18,7 @@ namespace tests {
 
 		/// <summary>A first start, marked as done (first run over, calendar claimed today), with that gold and these skins owned (new); returns its data folder.</summary>
 		static string FirstStart(int gold, string[] owned, params string[] args) {
-			Play first = new Play(null, args);
-			first.Do("wait 3", "click acceptButton", "wait 3");
+			Play first = Play.Consented(args);
 			Saves.Global.content.FTUE = false;
 			Saves.SaveGlobal(() => { });
 			Saves.Save.AddGold(gold);

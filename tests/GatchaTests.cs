@@ -17,8 +17,7 @@ namespace tests {
 
 		/// <summary>A first start, up to its first run, with that much gold given through the save.</summary>
 		static Play FirstRun(int gold, params string[] args) {
-			Play first = new Play(null, args);
-			first.Do("wait 3", "click acceptButton", "wait 3");
+			Play first = Play.Consented(args);
 			Saves.Save.AddGold(gold);
 			return first;
 		}
@@ -26,9 +25,7 @@ namespace tests {
 		/// <summary>A later start (first run done, calendar claimed today) with that much gold, on the main menu.</summary>
 		static Play Menu(int gold, params string[] args) {
 			Play first = FirstRun(gold, args);
-			Saves.Global.content.FTUE = false;
-			Saves.SaveGlobal(() => { });
-			Saves.Save.UpdateLastClaimDate(DateTime.Now);
+			Play.FirstRunOver();
 			Saves.SaveGame(ok => { });
 			first.Do("quit");
 			Play later = new Play(first.DataDir, args);

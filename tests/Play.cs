@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using host;
+using quarefen.core;
+using telvivik.fluffyfall.services.save;
 using UnityEngine;
 
 namespace tests {
@@ -19,6 +21,22 @@ namespace tests {
 			Runner = new Runner(Options.Parse(args.Concat(new[] { "--data", DataDir }).ToArray()));
 			Engine.Output = log;
 			Runner.Boot();
+		}
+
+		/// <summary>A first start on a new data folder, the consent given: the first run follows.</summary>
+		public static Play Consented(params string[] args) {
+			Play play = new Play(null, args);
+			play.Do("wait 3", "click acceptButton", "wait 3");
+			return play;
+		}
+
+		/// <summary>Marks, through the game's own save, the first run over and today's calendar reward claimed; the caller writes the save.</summary>
+		public static SaveService FirstRunOver() {
+			SaveService saves = Services.GetService<SaveService>();
+			saves.Global.content.FTUE = false;
+			saves.SaveGlobal(() => { });
+			saves.Save.UpdateLastClaimDate(DateTime.Now);
+			return saves;
 		}
 
 		/// <summary>Runs the commands and returns what they printed.</summary>

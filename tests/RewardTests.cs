@@ -25,8 +25,7 @@ namespace tests {
 		/// <summary>A first start left as the first-run path leaves it (first run over, first spin taken, calendar claimed
 		/// today), with the save changed by `prepare`; its data folder is carried to the next isolated run.</summary>
 		static void Install(Action prepare = null) {
-			Play first = new Play(null, "--no-ads");
-			first.Do("wait 3", "click acceptButton", "wait 3");
+			Play first = Play.Consented("--no-ads");
 			Saves.Global.content.FTUE = false;
 			Saves.Global.content.FTUEStep = GlobalData.FTUEStep.DailyRewardCollected;
 			Saves.SaveGlobal(() => { });

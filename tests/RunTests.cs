@@ -27,9 +27,7 @@ namespace tests {
 		/// <summary>A later start (first run done), on the main menu.</summary>
 		static Play Menu(params string[] args) {
 			Play first = FirstRun(args);
-			Saves.Global.content.FTUE = false;
-			Saves.SaveGlobal(() => { });
-			Saves.Save.UpdateLastClaimDate(DateTime.Now);
+			Play.FirstRunOver();
 			Saves.SaveGame(ok => { });
 			first.Do("quit");
 			Play later = new Play(first.DataDir, args);

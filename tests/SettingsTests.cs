@@ -32,11 +32,8 @@ namespace tests {
 
 		/// <summary>A first start (consent, the first run marked over, today's calendar reward claimed), its data folder carried to the next run.</summary>
 		static void FirstStart() {
-			Play first = new Play(null, "--no-ads");
-			first.Do("wait 3", "click acceptButton", "wait 3");
-			Saves.Global.content.FTUE = false;
-			Saves.SaveGlobal(() => { });
-			Saves.Save.UpdateLastClaimDate(DateTime.Now);
+			Play first = Play.Consented("--no-ads");
+			Play.FirstRunOver();
 			Saves.SaveGame(ok => { });
 			first.Do("quit");
 			Isolated.Carried = first.DataDir;

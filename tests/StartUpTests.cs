@@ -32,8 +32,7 @@ namespace tests {
 
 		[Fact]
 		public void FirstStartPlaysTheIntroThenStartsTheFirstRun() => Isolated.Run(() => {
-			Play play = new Play(null, "--no-ads");
-			play.Do("wait 3", "click acceptButton", "wait 3");
+			Play play = Play.Consented("--no-ads");
 			Assert.Equal("FTUE", States(play.Log, "APPLICATIONMANAGER").Last());
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<IntroController>());
 			play.Do("wait 4");
@@ -43,8 +42,7 @@ namespace tests {
 
 		/// <summary>A first start on a new data folder, up to the save, then the first run marked over in the global save.</summary>
 		static string AfterFirstRun(bool calendarClaimedToday) {
-			Play first = new Play(null, "--no-ads");
-			first.Do("wait 3", "click acceptButton", "wait 3");
+			Play first = Play.Consented("--no-ads");
 			SaveService saves = Services.GetService<SaveService>();
 			saves.Global.content.FTUE = false;
 			saves.SaveGlobal(() => { });

@@ -12,8 +12,7 @@ namespace tests {
 		[Fact]
 		public void SpaceAddsHundredGoldOnlyInADebugBuild() {
 			Isolated.Run(() => {
-				Play play = new Play(null, "--no-ads", "--debug-build");
-				play.Do("wait 3", "click acceptButton", "wait 3");
+				Play play = Play.Consented("--no-ads", "--debug-build");
 				int before = Gold;
 				play.Do("key Space", "wait 0.5", "quit");
 				Assert.Equal(before + 100, Gold);
