@@ -5,12 +5,10 @@ namespace telvivik.fluffyfall.services
     using quarefen.core;
     using telvivik.fluffyfall.analytics;
     using telvivik.fluffyfall.challenges;
-    using telvivik.fluffyfall.gameplay;
     using telvivik.fluffyfall.achievements;
     using telvivik.fluffyfall.services.save;
     using telvivik.fluffyfall.services.save.v1_0_13;
     using telvivik.fluffyfall.skins;
-    using quarefen.analytics;
     using System.Linq;
     using quarefen.core.remote;
     using System;
