@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using host;
 using quarefen.core;
+using quarefen.talvetia.commons;
 using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.gatcha;
 using telvivik.fluffyfall.luckcards;
@@ -27,7 +28,7 @@ namespace tests {
 		static void Install(Action prepare = null) {
 			Play first = Play.Consented("--no-ads");
 			Saves.Global.content.FTUE = false;
-			Saves.Global.content.FTUEStep = GlobalData.FTUEStep.DailyRewardCollected;
+			Saves.Global.content.FTUEStep = GlobalData.FTUEStep.Completed;
 			Saves.SaveGlobal(() => { });
 			Saves.Save.UpdateLastClaimDate(DateTime.Now);
 			prepare?.Invoke();
@@ -259,6 +260,20 @@ namespace tests {
 			play.Do("click mainBigButton", "wait 3");
 			Assert.NotNull(UnityEngine.Object.FindObjectOfType<GatchaMenuManager>());
 			Assert.True(GameObject.Find("pushButton").activeInHierarchy);
+		});
+
+		[Fact]
+		public void AfterTheFirstRunGatchaTheEndScreenOffersAMissionNotTheGatcha() => Isolated.Run(() => {
+			Play play = Play.Consented("--no-ads");
+			Saves.Save.AddGold(100);
+			ApplicationManager.Instance.OpenFTUEGatcha();
+			play.Do("wait 2", "press pushButton", "wait 6", "release", "wait 2", "click glassButton", "wait 1", "click okButton", "wait 4");
+			Assert.Equal(GlobalData.FTUEStep.Completed, Saves.Global.content.FTUEStep);
+			Saves.Save.AddGold(200);
+			play.Do("click claimButton", "wait 3", "click okButton", "wait 2", "click playButton", "wait 3");
+			string end = Run(play);
+			Assert.Contains("button mainMissionBigButton", end);
+			Assert.DoesNotContain("text mainText: Gatcha", end);
 		});
 	}
 }

@@ -16,7 +16,8 @@ namespace telvivik.fluffyfall.data
 		public enum FTUEStep
 		{
 			Intro,
-			DailyRewardCollected
+			DailyRewardCollected,
+			Completed
 		}
 
 		public Content content = new Content();

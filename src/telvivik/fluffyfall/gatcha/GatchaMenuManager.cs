@@ -238,8 +238,10 @@ namespace telvivik.fluffyfall.gatcha
             gatchaManager.Glass = 0;
             UIManager.Instance.TurnaroundScreen.PrepareFTUEGatchaUI(() =>
             {
-                // The first-run path ends here: later starts go through Loading to the main menu.
+                // The first-run path ends here: later starts go through Loading to the main menu,
+                // and the end screen no longer offers the first-run gatcha.
                 saveService.Global.content.FTUE = false;
+                saveService.Global.content.FTUEStep = GlobalData.FTUEStep.Completed;
                 saveService.SaveGlobal(() => Kilogger.Debug("GLOBAL SAVED AFTER FTUE GATCHA"));
                 ApplicationManager.Instance.LoadMainMenu();
             });
