@@ -55,15 +55,19 @@ namespace tests {
 			Assert.True(won.IsOwned);
 			Assert.Contains("screen TurnaroundScreen", reveal);
 			Assert.Contains("text skinName: " + won.name, reveal);
-			foreach (string button in new[] { "okButton", "galleryButton", "retryButton", "playButton" }) {
+			foreach (string button in new[] { "okButton", "galleryButton", "playButton" }) {
 				Assert.Contains("button " + button, reveal);
 			}
+			Assert.DoesNotContain("button retryButton", reveal);
 		});
 
 		[Fact]
-		public void RetryIsFreeAndTakesBackTheFirstPrize() => Isolated.Run(() => {
-			Play play = Menu(100, "--no-ads");
-			play.Do("click gatchaButton", "wait 2");
+		public void RetryPlaysAnAdIsFreeAndTakesBackTheFirstPrize() => Isolated.Run(() => {
+			// With ads, the start goes on to the main menu itself (the ad stand-in is made once a process).
+			Play play = FirstRun(100);
+			Play.FirstRunOver();
+			ApplicationManager.Instance.LoadMainMenu();
+			play.Do("wait 5", "click gatchaButton", "wait 2");
 			var before = telvivik.fluffyfall.data.DataManager.Instance.Skins.skins.ToDictionary(s => s.guid, s => (owned: s.IsOwned, shiny: s.IsShiny));
 			Fill(play);
 			play.Do("click glassButton", "wait 1");
@@ -71,7 +75,8 @@ namespace tests {
 			bool wasOwned = before[first.guid].owned, wasShiny = before[first.guid].shiny;
 			Assert.Equal(0, Saves.Save.Gold);
 
-			play.Do("click retryButton", "wait 1");
+			play.Do("click retryButton", "wait 2");
+			Assert.Contains("[PublishingSDK] rewarded ad finished at gatcha_replace_fluffy", play.Log);
 			Assert.Contains("button glassButton", Fill(play, "freePushButton"));
 			string reveal = play.Do("click glassButton", "wait 1", "screen");
 			Assert.Equal(0, Saves.Save.Gold);

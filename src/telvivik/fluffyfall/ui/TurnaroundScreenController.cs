@@ -1,4 +1,5 @@
 using System;
+using telvivik.fluffyfall.ads;
 using telvivik.fluffyfall.game;
 using telvivik.fluffyfall.skins;
 using UnityEngine;
@@ -32,7 +33,7 @@ namespace telvivik.fluffyfall.ui
             base.Awake();
             okButton.onClick.AddListener(() => Close(onOk));
             galleryButton.onClick.AddListener(() => Close(onGallery));
-            retryButton.onClick.AddListener(() => Close(onRetry));
+            retryButton.onClick.AddListener(RetryAd);
             playButton.onClick.AddListener(() => Close(onPlay));
             fluffy.gameObject.SetActive(false);
         }
@@ -58,7 +59,8 @@ namespace telvivik.fluffyfall.ui
         }
 
         /// <summary>
-        /// Only the buttons the last Prepare gave a callback show; retry also needs canRetry.
+        /// Only the buttons the last Prepare gave a callback show; retry also needs canRetry and
+        /// a rewarded ad ready at its placement.
         /// </summary>
         public void Show(Skin skin, bool canRetry, bool isNew)
         {
@@ -69,7 +71,7 @@ namespace telvivik.fluffyfall.ui
 
             okButton.gameObject.SetActive(onOk != null);
             galleryButton.gameObject.SetActive(onGallery != null);
-            retryButton.gameObject.SetActive(onRetry != null && canRetry);
+            retryButton.gameObject.SetActive(onRetry != null && canRetry && AdsManager.Instance.IsAdAvailable(AdsVideoEnum.gatcha_replace_fluffy));
             playButton.gameObject.SetActive(onPlay != null);
 
             fluffy.gameObject.SetActive(true);
@@ -84,6 +86,20 @@ namespace telvivik.fluffyfall.ui
             onGallery = gallery;
             onRetry = retry;
             onPlay = play;
+        }
+
+        /// <summary>
+        /// The retry is paid with a rewarded ad; an ad that does not reward leaves the reveal as it is.
+        /// </summary>
+        private void RetryAd()
+        {
+            AdsManager.Instance.ShowRewardedAd((success) =>
+            {
+                if (success)
+                {
+                    Close(onRetry);
+                }
+            }, AdsVideoEnum.gatcha_replace_fluffy);
         }
 
         private void Close(Action callback)
