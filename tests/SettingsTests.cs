@@ -19,7 +19,7 @@ using VoxelBusters.NativePlugins;
 using Xunit;
 
 namespace tests {
-	/// <summary>The settings screen, the reset, the app going to the background and back, the rainbow day, the music.</summary>
+	/// <summary>The settings screen, the reset, the app going to the background and back, the rainbow day, the music and the buttons' sounds.</summary>
 	public class SettingsTests {
 		static SaveService Saves => Services.GetService<SaveService>();
 		static Settings Current => Saves.Global.content.settings;
@@ -204,6 +204,18 @@ namespace tests {
 				Assert.Equal(AudioManager.GameStates.Main, AudioManager.Instance.CurrentState);
 				Assert.Equal(new[] { 1f, 0f, 0f }, new[] { source("AudioSourceMenu"), source("AudioSourceGame"), source("AudioSourceEndGame") });
 				Assert.Equal(-80f, Volume("GameFxVolume"));
+			});
+		}
+
+		[Fact]
+		public void AMenuButtonAndAnEndScreenBigButtonPlayTheirClickAndRelease() {
+			Isolated.Run(FirstStart);
+			Isolated.Run(() => {
+				Play play = Menu();
+				Func<string, object> sound = name => SceneKit.Get(AudioManager.Instance, name);
+				play.Do("click playButton", "wait 3", "drag 10 0 0.1", "wait 1", "drag 1500 0 0.3", "wait 6", "click mainBigButton");
+				Assert.Equal(new[] { sound("smallButtonIn"), sound("buttonOut"), sound("bigButtonIn"), sound("buttonOut") },
+					((AudioSource)sound("buttonsSource")).played);
 			});
 		}
 	}

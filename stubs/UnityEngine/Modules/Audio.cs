@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (engine modules): audio (AudioSource, AudioClip, AudioListener, UnityEngine.Audio mixers); no sound is made, only play state and time are kept.
+// Stand-in for UnityEngine (engine modules): audio (AudioSource, AudioClip, AudioListener, UnityEngine.Audio mixers); no sound is made, only play state, time and the clips played are kept.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Audio;
@@ -24,6 +24,8 @@ namespace UnityEngine {
 		public bool mute;
 		public bool playOnAwake = true;
 		public AudioMixerGroup outputAudioMixerGroup;
+		/// <summary>The clips played on this source, in order.</summary>
+		[NonSerialized] public readonly List<AudioClip> played = new List<AudioClip>();
 
 		[NonSerialized] bool playing;
 		[NonSerialized] bool paused;
@@ -40,6 +42,7 @@ namespace UnityEngine {
 		public void Play() { PlayDelayed(0f); }
 		public void PlayDelayed(float seconds) {
 			if (!clip) return;
+			played.Add(clip);
 			playing = true;
 			paused = false;
 			delay = seconds;
@@ -47,7 +50,9 @@ namespace UnityEngine {
 		}
 		public void PlayOneShot(AudioClip oneShot) { PlayOneShot(oneShot, 1f); }
 		public void PlayOneShot(AudioClip oneShot, float volumeScale) {
-			if (oneShot) oneShotLeft = Mathf.Max(oneShotLeft, Mathf.Max(oneShot.length, 0.0001f));
+			if (!oneShot) return;
+			played.Add(oneShot);
+			oneShotLeft = Mathf.Max(oneShotLeft, Mathf.Max(oneShot.length, 0.0001f));
 		}
 		public void Stop() { playing = false; paused = false; position = 0f; oneShotLeft = 0f; }
 		public void Pause() { paused = playing; }
