@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 namespace tests {
-	/// <summary>The start: splash chain and consent, the first run's intro, a later start to the main menu.</summary>
+	/// <summary>The start: splash chain and consent, the first run's intro, a later start to the main menu and its more-games button.</summary>
 	public class StartUpTests {
 		/// <summary>The states a machine entered, in order, from its log lines.</summary>
 		static string[] States(string log, string machine) {
@@ -64,6 +64,7 @@ namespace tests {
 				Assert.Contains("button " + button, menu);
 			}
 			Assert.Contains("text gold: 0 G", menu);
+			Assert.DoesNotContain("ClassicMoreGamesButton", menu);
 			var fluffy = UnityEngine.Object.FindObjectOfType<telvivik.fluffyfall.world.FluffyWorldController>();
 			Assert.Equal(Services.GetService<SaveService>().Save.Skin, fluffy.Appearance.Skin);
 			SphereCollider body = fluffy.GetComponent<SphereCollider>();
@@ -74,5 +75,15 @@ namespace tests {
 			}
 			Assert.Equal(fluffy.GetComponent<FluffyMainBehavior>().JumpForce, largest);
 		});
+
+		[Fact]
+		public void WithAdsTheMainMenuShowsMoreGamesAndOpensThem() {
+			Isolated.Run(() => Isolated.Carried = AfterFirstRun(true));
+			Isolated.Run(() => {
+				Play later = new Play(Isolated.Carried);
+				Assert.Contains("button ClassicMoreGamesButton", later.Do("wait 4", "screen"));
+				Assert.Contains("[PublishingSDK] more free games shown", later.Do("click ClassicMoreGamesButton"));
+			});
+		}
 	}
 }

@@ -6,7 +6,8 @@ using UnityEngine;
 namespace PublishingSDK
 {
 	/// <summary>
-	/// Ready once created; every placement is available unless NoAds; a rewarded ad displays, rewards and closes.
+	/// Ready once created, then reports the more-games status; every placement (and more games) is available
+	/// unless NoAds; a rewarded ad displays, rewards and closes.
 	/// Callbacks are queued and delivered on the next Update calls, on the game's frame, as the SDK does.
 	/// </summary>
 	public class PublishingSDK
@@ -31,6 +32,7 @@ namespace PublishingSDK
 			Log("created, app " + version + ", language " + language + (isTesting ? ", testing" : ""));
 			var sdk = new PublishingSDK(listener);
 			sdk.pending.Add(listener.SDKReady);
+			sdk.pending.Add(() => listener.MoreFreeGamesStatusChanged(NoAds ? MoreFreeGamesStatus.NOT_AVAILABLE : MoreFreeGamesStatus.AVAILABLE));
 			return sdk;
 		}
 
