@@ -6,7 +6,8 @@ using UnityEngine;
 namespace host {
 	/// <summary>
 	/// The start's options: --data DIR (default ./data), --offline, --no-ads, --remote FILE, --debug-build, --language CODE
-	/// (the game's codes: eng, fre, ger, ind, ita, jpn, kor, por_BR, rus, spa, tha, tur, zho_CN, zho_TW; or a SystemLanguage name).
+	/// (the game's codes: eng, fre, ger, ind, ita, jpn, kor, por_BR, rus, spa, tha, tur, zho_CN, zho_TW; or a SystemLanguage name),
+	/// --notification TARGET (launched by tapping a notification of the game with that target).
 	/// </summary>
 	public class Options {
 		public string DataDir = "data";
@@ -15,6 +16,7 @@ namespace host {
 		public string RemoteFile;
 		public bool DebugBuild;
 		public string Language;
+		public string Notification;
 
 		public static Options Parse(string[] args) {
 			Options o = new Options();
@@ -26,6 +28,7 @@ namespace host {
 					case "--remote": o.RemoteFile = Value(args, ref i); break;
 					case "--debug-build": o.DebugBuild = true; break;
 					case "--language": o.Language = Value(args, ref i); LanguageOf(o.Language); break;
+					case "--notification": o.Notification = Value(args, ref i); break;
 					default: throw new ArgumentException("unknown option: " + args[i]);
 				}
 			}
@@ -58,7 +61,8 @@ namespace host {
 			throw new ArgumentException("unknown language: " + code);
 		}
 
-		/// <summary>Sets the stand-ins' static settings: data folder (created), debug build, device language, offline, no ads, remote file.</summary>
+		/// <summary>Sets the stand-ins' static settings: data folder (created), debug build, device language, offline, no ads, remote file,
+		/// launching notification.</summary>
 		public void Apply() {
 			Application.persistentDataPath = Path.GetFullPath(DataDir);
 			Directory.CreateDirectory(Application.persistentDataPath);
@@ -67,6 +71,7 @@ namespace host {
 			VoxelBusters.NativePlugins.NetworkConnectivity.Offline = Offline;
 			PublishingSDK.PublishingSDK.NoAds = NoAds;
 			RemoteSettings.FilePath = RemoteFile != null ? Path.GetFullPath(RemoteFile) : null;
+			VoxelBusters.NativePlugins.NotificationService.LaunchTarget = Notification;
 		}
 	}
 
@@ -79,7 +84,7 @@ namespace host {
 				options = Options.Parse(args);
 			} catch (ArgumentException e) {
 				Console.Error.WriteLine(e.Message);
-				Console.Error.WriteLine("usage: host [--data DIR] [--offline] [--no-ads] [--remote FILE] [--debug-build] [--language eng|fre|...]");
+				Console.Error.WriteLine("usage: host [--data DIR] [--offline] [--no-ads] [--remote FILE] [--debug-build] [--language eng|fre|...] [--notification TARGET]");
 				return 2;
 			}
 			Runner runner = new Runner(options);

@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 namespace tests {
-	/// <summary>The start: splash chain and consent, the first run's intro, a later start to the main menu and its more-games button.</summary>
+	/// <summary>The start: splash chain and consent, the first run's intro, a later start to the main menu and its more-games button, a start from a notification.</summary>
 	public class StartUpTests {
 		/// <summary>The states a machine entered, in order, from its log lines.</summary>
 		static string[] States(string log, string machine) {
@@ -74,6 +74,21 @@ namespace tests {
 				largest = Math.Max(largest, body.radius);
 			}
 			Assert.Equal(fluffy.GetComponent<FluffyMainBehavior>().JumpForce, largest);
+		});
+
+		[Fact]
+		public void AStartFromATappedNotificationIsReportedWithItsTarget() => Isolated.Run(() => {
+			string data = AfterFirstRun(true);
+			Play tapped = new Play(data, "--no-ads", "--notification", "DailyReward+1");
+			Assert.Contains("screen MainMenu", tapped.Do("wait 4", "screen"));
+			Assert.Contains("STARTED FROM NOTIFICATION", tapped.Log);
+			Assert.Contains("[Analytics] Notification {Notification type=DailyReward+1}", tapped.Log);
+			Play other = new Play(data, "--no-ads", "--notification", "Other");
+			other.Do("wait 1");
+			Assert.Contains("unknown target : Other", other.Log);
+			Play plain = new Play(data, "--no-ads");
+			plain.Do("wait 1");
+			Assert.DoesNotContain("[Analytics] Notification", plain.Log);
 		});
 
 		[Fact]

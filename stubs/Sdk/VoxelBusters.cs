@@ -1,4 +1,4 @@
-// Stand-in for VoxelBusters Native Plugins (VoxelBusters.NativePlugins): local notifications kept and logged; network connectivity (connected unless Offline).
+// Stand-in for VoxelBusters Native Plugins (VoxelBusters.NativePlugins): local notifications kept and logged, a launch from a tapped one (LaunchTarget); network connectivity (connected unless Offline).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,7 +46,34 @@ namespace VoxelBusters.NativePlugins
 	{
 		public delegate void ReceivedNotificationResponse(CrossPlatformNotification notification);
 
-		public static event ReceivedNotificationResponse DidLaunchWithLocalNotificationEvent;
+		/// <summary>Set by the start for --notification: the app was launched by tapping a notification with that target.</summary>
+		public static string LaunchTarget;
+
+		private static ReceivedNotificationResponse didLaunch;
+
+		/// <summary>Raised once, on the game's frame after the first subscriber (a component) subscribes, when LaunchTarget is set.</summary>
+		public static event ReceivedNotificationResponse DidLaunchWithLocalNotificationEvent
+		{
+			add
+			{
+				didLaunch += value;
+				if (LaunchTarget != null && value.Target is MonoBehaviour owner) {
+					owner.StartCoroutine(Launch());
+				}
+			}
+			remove { didLaunch -= value; }
+		}
+
+		private static IEnumerator Launch()
+		{
+			yield return null;
+			string target = LaunchTarget;
+			LaunchTarget = null;
+			if (target != null && didLaunch != null) {
+				Debug.Log("[Notifications] launched from the notification with target " + target);
+				didLaunch(new CrossPlatformNotification { UserInfo = new Dictionary<string, string> { { "target", target } } });
+			}
+		}
 
 		private readonly Dictionary<string, CrossPlatformNotification> scheduled = new Dictionary<string, CrossPlatformNotification>();
 		private int lastId;
