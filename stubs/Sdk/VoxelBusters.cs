@@ -51,7 +51,7 @@ namespace VoxelBusters.NativePlugins
 
 		private static ReceivedNotificationResponse didLaunch;
 
-		/// <summary>Raised once, on the game's frame after the first subscriber (a component) subscribes, when LaunchTarget is set.</summary>
+		/// <summary>When LaunchTarget is set, raised once, on the game's frame after a component subscribes.</summary>
 		public static event ReceivedNotificationResponse DidLaunchWithLocalNotificationEvent
 		{
 			add
