@@ -1,11 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using quarefen.core;
 using quarefen.talvetia.commons;
+using telvivik.fluffyfall.ads;
 using telvivik.fluffyfall.gatcha;
 using telvivik.fluffyfall.luckcards;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.skins;
+using telvivik.fluffyfall.ui;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -110,6 +113,25 @@ namespace tests {
 			play.Do("click playButton", "wait 3");
 			Assert.Equal(won.guid, Saves.Save.Skin.guid);
 			Assert.Contains("APPLICATIONMANAGER :: ENTER STATE Game", play.Log);
+		});
+
+		[Fact]
+		public void ARewardedAdWithNoAdOrAnAdClosingUnaskedLeavesTheScreenFree() => Isolated.Run(() => {
+			Play play = Menu(0, "--no-ads");
+			bool? rewarded = null;
+			AdsManager.Instance.ShowRewardedAd(ok => rewarded = ok, AdsVideoEnum.gatcha_replace_fluffy);
+			Assert.False(rewarded);
+			Assert.DoesNotContain("screen loadingScreen", play.Do("wait 1", "screen"));
+			Assert.True(UIManager.Instance.canBackButton);
+
+			// An ad the SDK shows on its own, no rewarded ad having been asked for.
+			bool closed = false;
+			AdsManager.Instance.OnAdClosed += () => closed = true;
+			var sdkListener = (PublishingSDK.IPublishingListener)((List<AdsAgency>)host.SceneKit.Get(AdsManager.Instance, "priorities"))[0];
+			sdkListener.AdWillDisplay("gatcha_replace_fluffy", PublishingSDK.AdType.INTERSTITIAL);
+			sdkListener.AdWasClosed("gatcha_replace_fluffy", PublishingSDK.AdType.INTERSTITIAL);
+			Assert.True(closed);
+			Assert.False((bool)host.SceneKit.Get(sdkListener, "canBackButton"));
 		});
 
 		[Fact]

@@ -136,10 +136,15 @@ namespace telvivik.fluffyfall.ads
                 }
             }
 
-            // When no agency is available, the caller still gets exactly one callback, with false.
-            if (!adEnabled && onCompleted != null)
+            // When no agency is available, the loading popup is hidden and the caller still gets
+            // exactly one callback, with false.
+            if (!adEnabled)
             {
-                onCompleted.Invoke(false);
+                ui.UIManager.Instance.Popup.HideLoading();
+                if (onCompleted != null)
+                {
+                    onCompleted.Invoke(false);
+                }
             }
         }
 

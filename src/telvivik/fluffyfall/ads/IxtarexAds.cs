@@ -20,6 +20,7 @@ namespace telvivik.fluffyfall.ads
     {
         private MonoBehaviour behavior;
         private Coroutine adAvailaibilityCheckerCoroutine;
+        private Coroutine adAvailabilityStarterCoroutine;
         private Action<bool> callbackAction;
         private bool shouldReward;
         private bool isTesting;
@@ -137,7 +138,14 @@ namespace telvivik.fluffyfall.ads
             }
             finally
             {
-                callbackAction.Invoke(shouldReward);
+                // Cleared before the call, so each caller gets one result and a new request made
+                // from the callback keeps its own.
+                Action<bool> callback = callbackAction;
+                callbackAction = null;
+                if (callback != null)
+                {
+                    callback.Invoke(shouldReward);
+                }
 				canBackButton = false;
                 AdClosing();
             }
@@ -180,7 +188,12 @@ namespace telvivik.fluffyfall.ads
             finally
             {
                 shouldReward = false;
-                callbackAction.Invoke(false);
+                Action<bool> callback = callbackAction;
+                callbackAction = null;
+                if (callback != null)
+                {
+                    callback.Invoke(false);
+                }
 				canBackButton = false;
                 // Calls the parameterless overload, not this SDK callback.
                 AdWillNotDisplay();
@@ -191,9 +204,11 @@ namespace telvivik.fluffyfall.ads
         {
             Kilogger.Debug(String.Format("OnError errorCode:{0} errorMessage:{1}", errorCode, errorMessage));
             shouldReward = false;
-            if (callbackAction != null)
+            Action<bool> callback = callbackAction;
+            callbackAction = null;
+            if (callback != null)
             {
-                callbackAction.Invoke(false);
+                callback.Invoke(false);
             }
         }
 
@@ -221,7 +236,7 @@ namespace telvivik.fluffyfall.ads
         public void SDKReady()
         {
             Kilogger.Debug("IXTAREX ADS :: SDK READY");
-            behavior.StartCoroutine(AskAdAvailabilityCoroutineStarter());
+            adAvailabilityStarterCoroutine = behavior.StartCoroutine(AskAdAvailabilityCoroutineStarter());
             if (sdkInitCallback != null)
             {
                 sdkInitCallback.Invoke(true);
@@ -234,7 +249,7 @@ namespace telvivik.fluffyfall.ads
             InternetConnectivityChecker.Instance.OnConnectionStatusChanged += (bool connected) => {
                 if (connected)
                 {
-                    behavior.StartCoroutine(AskAdAvailabilityCoroutineStarter());
+                    adAvailabilityStarterCoroutine = behavior.StartCoroutine(AskAdAvailabilityCoroutineStarter());
                 }
                 else
                 {
@@ -268,6 +283,10 @@ namespace telvivik.fluffyfall.ads
                 if(adAvailaibilityCheckerCoroutine != null)
                 {
                     behavior.StopCoroutine(adAvailaibilityCheckerCoroutine);
+                }
+                if(adAvailabilityStarterCoroutine != null)
+                {
+                    behavior.StopCoroutine(adAvailabilityStarterCoroutine);
                 }
             }
 
