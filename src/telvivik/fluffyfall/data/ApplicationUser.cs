@@ -54,6 +54,8 @@ namespace telvivik.fluffyfall.data
             // A second call replaces the earlier callback, so only the latest caller is notified.
             this.callback = callback;
 
+            // Started before asking, since the platform may answer at once.
+            timeoutCoroutine = parent.StartCoroutine(AuthenticationTimeout());
             Social.localUser.Authenticate(AuthenticateCallback);
         }
 
@@ -68,6 +70,7 @@ namespace telvivik.fluffyfall.data
         private void AuthenticateCallback(bool success, string message)
         {
             HasBeenAuthenticated = success;
+            parent.StopCoroutine(timeoutCoroutine);
 
             if (callback != null)
                 callback(success || Social.localUser.authenticated, message);

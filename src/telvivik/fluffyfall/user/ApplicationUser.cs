@@ -18,6 +18,8 @@ namespace telvivik.fluffyfall.user
         {
             this.parent = parent;
             this.callback = callback;
+            // Started before asking, since the platform may answer at once.
+            timeoutCoroutine = parent.StartCoroutine(AuthenticationTimeout());
             Social.localUser.Authenticate(AuthenticateCallback);
         }
 
@@ -31,6 +33,7 @@ namespace telvivik.fluffyfall.user
         void AuthenticateCallback(bool success, string message)
         {
             HasBeenAuthenticated = success;
+            parent.StopCoroutine(timeoutCoroutine);
             // Reports success if the platform says the local user is authenticated even when this
             // callback reported failure.
             callback?.Invoke(success || Social.localUser.authenticated, message);
