@@ -110,9 +110,9 @@ namespace telvivik.fluffyfall.services.save
                         }
                         callback?.Invoke();
                     });
-                    // SaveGlobal runs at once, before the fallback load finishes, so it writes the
-                    // content held at that moment; the callback is left to the fallback load so it
-                    // is invoked once.
+                    // The savers call back before Load returns, so SaveGlobal writes the content the
+                    // fallback load read, or the defaults; the callback is left to the fallback load
+                    // so it is invoked once.
                     Kilogger.Warn("DATAMANAGER :: LOADGLOBALDATA :: NO GLOBAL DATA FOUND, TAKING DEFAULT");
                     SaveGlobal(null);
                 }
@@ -216,13 +216,11 @@ namespace telvivik.fluffyfall.services.save
                     {
                         Kilogger.Warn("DATAMANAGER :: LOCAL SAVE FAILED");
                     }
-                    // Achievements are reported only when a callback is supplied; the
-                    // reportAchivements flag is not read here.
-                    if (callback != null)
+                    if (reportAchivements)
                     {
                         MissionsAndAchievementsManager.Instance.ReportAchievements();
-                        callback.Invoke(localSuccess);
                     }
+                    callback?.Invoke(localSuccess);
                 });
             }
             catch (Exception e)
