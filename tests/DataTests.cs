@@ -76,6 +76,25 @@ namespace tests {
 		});
 
 		[Fact]
+		public void CopiedSaveKeepsGamesMissionsChallengesAndOneEntryPerSkin() => Isolated.Run(() => {
+			Start();
+			var source = ScriptableObject.CreateInstance<telvivik.fluffyfall.services.save.v1_0_13.Save>();
+			JsonUtility.FromJsonOverwrite("{\"content\": {\"gamesCount\": 9, \"skins\": [{\"skinId\": \"pinky\"}, {\"skinId\": \"lemon\"}],"
+				+ " \"missionsIteration\": [{\"id\": \"m1\", \"iteration\": 3}], \"lastChallengeDatetimeBinay\": 5,"
+				+ " \"challengeRemainingLifes\": 2, \"challengeSaves\": [{\"id\": \"c1\", \"completed\": true}]}}", source);
+			var copy = ScriptableObject.CreateInstance<telvivik.fluffyfall.services.save.v1_0_13.Save>();
+			JsonUtility.FromJsonOverwrite("{\"content\": {\"skins\": [{\"skinId\": \"lemon\", \"isShiny\": true, \"isOwnedByIAP\": true}]}}", copy);
+			copy.CopyContent(source, true);
+			Assert.Equal(9, copy.GamesCount);
+			Assert.Equal(3, copy.GetIteration(new telvivik.fluffyfall.missions.Missions.Mission { guid = "m1" }).iteration);
+			Assert.True(copy.GetChallengeSave("c1").completed);
+			Assert.Equal(2, copy.ChallengeRemainingLifes);
+			Assert.Equal(DateTime.FromBinary(5), copy.LastChallengeDatetime);
+			Assert.Equal(2, copy.GetSkinCount());
+			Assert.Equal(1, copy.GetShinyCount());
+		});
+
+		[Fact]
 		public void LanguageChangesTheTextsAndIsKeptInTheGlobalSettings() => Isolated.Run(() => {
 			Start();
 			SaveService saves = Load(Services.GetService<SaveService>());

@@ -138,8 +138,8 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
         #region COPY
         public void CopyContent(Save save, bool keepIAP)
         {
-            // With keepIAP, skins bought through IAP are appended to the source skins, so one
-            // already in the source appears twice.
+            // With keepIAP, skins bought through IAP replace the source's entry for the same skin,
+            // or are appended.
             var ownedSkins = new List<SkinSave>(save.content.skins);
 
             if (keepIAP)
@@ -148,20 +148,21 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
                 {
                     if (s.isOwnedByIAP)
                     {
+                        ownedSkins.RemoveAll(o => o.skinId == s.skinId);
                         ownedSkins.Add(s);
                     }
                 }
             }
 
-            // The missions iteration list and challenge fields are not copied, so they take the
-            // Content defaults; achievement lists and mission are shared by reference with the
-            // source.
+            // Achievement lists and mission, and the challenge records in the new list, are shared
+            // by reference with the source.
             content = new Content()
             {
                 version = save.content.version,
                 bestScore = save.content.bestScore,
                 currentSkinId = save.content.currentSkinId,
                 gold = save.content.gold,
+                gamesCount = save.content.gamesCount,
                 gatchaTurns = save.content.gatchaTurns,
                 startPlayDate = save.content.startPlayDate,
                 totalPlayTime = save.content.totalPlayTime,
@@ -170,9 +171,13 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
                 achievementObjectivesSaves = save.content.achievementObjectivesSaves,
                 globalAchievementsObjectivesSave = save.content.globalAchievementsObjectivesSave,
                 mission = save.content.mission,
+                missionsIteration = new List<MissionIteration>(save.content.missionsIteration),
                 lastClaimDate = save.content.lastClaimDate,
                 lastRewardIndex = save.content.lastRewardIndex,
-				rateUpDayPopupDisplayed = save.content.rateUpDayPopupDisplayed
+				rateUpDayPopupDisplayed = save.content.rateUpDayPopupDisplayed,
+                lastChallengeDatetimeBinay = save.content.lastChallengeDatetimeBinay,
+                challengeRemainingLifes = save.content.challengeRemainingLifes,
+                challengeSaves = new List<ChallengeSave>(save.content.challengeSaves)
             };
 
             content.skins = ownedSkins;
