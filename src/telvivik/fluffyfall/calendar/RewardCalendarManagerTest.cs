@@ -27,7 +27,7 @@ namespace telvivik.fluffyfall.calendar
 
         private void OnEnable()
         {
-            var lastPictime = System.DateTime.UtcNow.AddDays(lastPickInDays);
+            var lastPictime = System.DateTime.Now.AddDays(lastPickInDays);
             quarefen.core.Services.GetService<telvivik.fluffyfall.services.save.SaveService>().Save.UpdateLastClaimDate(lastPictime);
             quarefen.core.Services.GetService<telvivik.fluffyfall.services.save.SaveService>().Save.SetRewardIndex(LastPickIndex);
 

@@ -30,6 +30,7 @@ namespace telvivik.fluffyfall.data
                 if(result == null){
                     // JsonUtility can yield null for empty text; treating it as an error makes the
                     // base class try the backup file.
+                    result = new T();
                     throw new NullReferenceException("Read file was empty");
                 }
                 success = true;

@@ -161,6 +161,11 @@ namespace telvivik.fluffyfall.remote
             gamesBetweenTwoRateMe = RemoteSettings.GetInt(GAMES_BETWEEN_TWO_RATE_ME,10);
         }
 
+        private void OnDestroy()
+        {
+            RemoteSettings.Updated -= HandleRemoteUpdate;
+        }
+
         #endregion
     }
 }
