@@ -32,17 +32,15 @@ public class AudioManager : MonoBehaviour
 
     private void Awake ()
     {
-        if ( instance != null )
+        if ( instance != null && instance != this )
         {
-            if ( instance != this )
-            {
-                // A duplicate from a reloaded scene removes itself so the surviving instance keeps
-                // its audio sources and playback.
-                Destroy ( gameObject );
-            }
+            // A duplicate from a reloaded scene removes itself so the surviving instance keeps
+            // its audio sources and playback.
+            Destroy ( gameObject );
         }
         else
         {
+            // The getter may have set instance to this already, before this Awake.
             instance = this;
             // Only the first instance survives scene loads.
             DontDestroyOnLoad ( gameObject );

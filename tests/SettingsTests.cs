@@ -208,6 +208,21 @@ namespace tests {
 		}
 
 		[Fact]
+		public void TheAudioManagerReadBeforeItsAwakeStillOutlivesTheMenuLoad() {
+			Isolated.Run(FirstStart);
+			Isolated.Run(() => {
+				Play play = new Play(Isolated.Carried, "--no-ads");
+				Action<UnityEngine.SceneManagement.Scene> utils = Engine.SceneBuilders["Utils"];
+				AudioManager early = null;
+				Engine.SceneBuilders["Utils"] = scene => { utils(scene); early = AudioManager.Instance; };
+				play.Do("wait 4");
+				Assert.NotNull(early);
+				Assert.True(early);
+				Assert.Same(early, AudioManager.Instance);
+			});
+		}
+
+		[Fact]
 		public void AMenuButtonAndAnEndScreenBigButtonPlayTheirClickAndRelease() {
 			Isolated.Run(FirstStart);
 			Isolated.Run(() => {
