@@ -61,10 +61,10 @@ public class luckcalculator : MonoBehaviour
             for(int i = 0; i < Value.Count; i++)
             {
 
-                // Integer division per term truncates; values 7 and 8 over 2 rounds give 3 + 4 =
-                // 7, not 7.5.
-                TotalCounter = TotalCounter + (Value[i] / Value.Count);
+                TotalCounter = TotalCounter + Value[i];
             }
+            // The average of all rounds, truncated once, not term by term.
+            TotalCounter = TotalCounter / Value.Count;
             RightFluffy = 0;
 
             Counter = 0;
