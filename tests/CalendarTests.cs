@@ -1,8 +1,11 @@
 using System;
+using System.Linq;
 using quarefen.core;
+using telvivik.fluffyfall.calendar;
 using telvivik.fluffyfall.data;
 using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.skins;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace tests {
@@ -47,6 +50,19 @@ namespace tests {
 			Assert.Contains("text gold: 20 G", menu);
 			Assert.DoesNotContain("screen Calendar", menu);
 			Assert.Contains("screen Calendar\n  text dayText: 1\n  button closeButton", later.Do("click calendarButton", "wait 1", "screen").Replace("\r", ""));
+		});
+
+		[Fact]
+		public void TheCalendarSceneLoadedAndMergedIntoTheMenuHandsItsCallbacksTheMergedScene() => Isolated.Run(() => {
+			Play later = Later(Ready(0, DateTime.Now), out string menu);
+			Scene active = SceneManager.GetActiveScene(), merged = default(Scene), mergedWith = default(Scene);
+			SceneStruct calendar = new SceneStruct { sceneName = "Calendar" };
+			SceneLoader.LoadAndMerge(calendar, s => merged = s);
+			later.Do("wait 0.1");
+			SceneLoader.LoadAndMerge<RewardCalendarManager>(calendar, (manager, s) => mergedWith = s);
+			later.Do("wait 0.1");
+			Assert.Equal(new[] { active, active }, new[] { merged, mergedWith });
+			Assert.Equal(2, merged.GetRootGameObjects().Count(g => g.GetComponent<RewardCalendarManager>()));
 		});
 
 		[Fact]

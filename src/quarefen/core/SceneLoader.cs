@@ -356,9 +356,10 @@ namespace quarefen.core {
 				}
 
 				if (destinationScene != null) {
-					// After merging, the loaded scene is emptied into the destination; the Scene
-					// passed to the callback is the source handle, not the destination.
+					// After merging, the loaded scene is emptied into the destination, so the
+					// callback is given the destination.
 					SceneManager.MergeScenes (scene, (Scene)destinationScene);
+					scene = (Scene)destinationScene;
 				}
 
 				// The component found before the merge is still valid, since merging moves objects
@@ -467,6 +468,7 @@ namespace quarefen.core {
 
 				if (destinationScene != null) {
 					SceneManager.MergeScenes (scene, (Scene)destinationScene);
+					scene = (Scene)destinationScene;
 				}
 
 				// When both were somehow set, the scene-taking callback runs before the
