@@ -19,12 +19,12 @@ public class ScreenEffectManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Goes through Set, so the pause step overwrites currentStep and a later Resume reapplies the
-    /// pause tint, not the step that was active before.
+    /// Applies the pause tint but keeps currentStep, so a later Resume reapplies the step that was
+    /// active before.
     /// </summary>
     public void Pause(ScoreStep pauseValue)
     {
-        Set(pauseValue);
+        rawImage.material.SetColor("_TintColor", pauseValue.ps2Color);
     }
 
     public void Resume()

@@ -51,6 +51,11 @@ namespace tests {
 			Assert.Equal(step.ps2Color, UIManager.Instance.GameUI.ScreenEffectManager.rawImage.material.GetColor("_TintColor"));
 			ParticleSystem fire = (ParticleSystem)SceneKit.Get(UnityEngine.Object.FindObjectOfType<AmbianceFlammesManager>(), "ps1");
 			Assert.Equal(step.ps1colorMin, fire.main.startColor.colorMin);
+			play.Do("click pauseButton", "wait 1");
+			Assert.Equal(steps.steps[0].ps2Color, UIManager.Instance.GameUI.ScreenEffectManager.rawImage.material.GetColor("_TintColor"));
+			play.Do("click unpauseButton", "wait 2");
+			step = steps.steps[Math.Min(steps.steps.Count(s => s.step <= Game.currentScore), steps.steps.Count - 1)];
+			Assert.Equal(step.ps2Color, UIManager.Instance.GameUI.ScreenEffectManager.rawImage.material.GetColor("_TintColor"));
 
 			play.Do("wait 35");
 			float fallen = Game.TotalDistance - distance;
