@@ -205,13 +205,13 @@ namespace quarefen.virtualinput {
             }
 
             // A fired long press consumes the release, so no tap follows it.
-            if (ReleaseLongPress())
-                return;
+            bool longPressed = ReleaseLongPress();
 
             // When dragging, OnEndDrag resets the joystick instead.
             if (!eventData.dragging) {
 
-                OnTap?.Invoke();
+                if (!longPressed)
+                    OnTap?.Invoke();
                 ResetJoystick();
             }
 
