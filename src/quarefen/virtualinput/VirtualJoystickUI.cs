@@ -297,7 +297,7 @@ namespace quarefen.virtualinput {
 
             //when not touching, gradually decrease joystick force
             if (!dragging) {
-                joystickPosition *= (1 - gravity) * Time.deltaTime;
+                joystickPosition *= 1 - gravity * Time.deltaTime;
             }
 
 
