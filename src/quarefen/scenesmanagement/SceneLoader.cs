@@ -35,13 +35,14 @@ namespace quarefen.scenesmanagement {
 				this.callback = callback;
 				this.sceneName = sceneName;
 				SceneManager.sceneLoaded += OnSceneLoaded;
-				// On a thrown load error the callback still runs so callers are not left waiting,
-				// though the handler stays subscribed.
+				// On a thrown load error the handler is removed and the callback still runs so
+				// callers are not left waiting.
 				try {
 					SceneManager.LoadScene(sceneName, loadMode);
 				} catch(Exception e) {
 					Kilogger.Error(e);
 					Kilogger.Info("SCENE LOADER :: ERROR WHEN LOADING SCENE " + this.sceneName + " WAS CATCHED");
+					SceneManager.sceneLoaded -= OnSceneLoaded;
 					if (callback != null) {
 						callback();
 					}
@@ -58,6 +59,7 @@ namespace quarefen.scenesmanagement {
 				} catch (Exception e) {
 					Kilogger.Error(e);
 					Kilogger.Info("SCENE LOADER :: ERROR WHEN LOADING SCENE " + this.sceneName + " WAS CATCHED");
+					SceneManager.sceneLoaded -= OnSceneLoaded;
 					if (callback != null) {
 						// A default Scene is passed to signal the failed load.
 						callback(default(Scene));
@@ -100,6 +102,7 @@ namespace quarefen.scenesmanagement {
 				} catch (Exception e) {
 					Kilogger.Error(e);
 					Kilogger.Info("SCENE LOADER :: ERROR WHEN LOADING SCENE " + this.sceneName + " WAS CATCHED");
+					SceneManager.sceneLoaded -= OnSceneLoaded;
 					if (callback != null) {
 						// Null is passed to signal the failed load.
 						callback(null);
