@@ -209,6 +209,7 @@ namespace quarefen.core {
 		private void UnwireModel () {
 			// Called only while Model is non-null, which SetModel and OnDestroy check first.
 			Model.OnDestroyed -= OnModelDestroyed;
+			Model.OnUpdated -= OnModelUpdated;
 			Model.OnFieldsUpdated -= OnFieldsUpdated;
 
 			OnUnwireModel ();
@@ -219,6 +220,7 @@ namespace quarefen.core {
 		/// </summary>
 		private void WireModel () {
 			Model.OnDestroyed += OnModelDestroyed;
+			Model.OnUpdated += OnModelUpdated;
 			Model.OnFieldsUpdated += OnFieldsUpdated;
 
 			OnWireModel ();
