@@ -2,26 +2,6 @@ using System;
 
 namespace quarefen.core {
 	/// <summary>
-	/// Event accessors are declared as add_/remove_ methods, so implementers supply the
-	/// subscription storage.
-	/// </summary>
-	public interface IListModel<T> { 
-
-		void add_OnDestroyed(Action action);
-		void remove_OnDestroyed(Action action);
-
-
-		void add_OnClear(Action action);
-		void remove_OnClear(Action action);
-
-		void add_OnElementAdded(Action<T> action);
-		void remove_OnElementAdded(Action<T> action);
-
-		void add_OnElementRemoved(Action<T> action);
-		void remove_OnElementRemoved(Action<T> action);
-	}
-
-	/// <summary>
 	/// Subclasses handle the four list events; this base subscribes and unsubscribes them as the
 	/// model changes.
 	/// </summary>
@@ -68,10 +48,10 @@ namespace quarefen.core {
 		/// Handlers are attached before OnWireListModel, so overrides can rely on them being live.
 		/// </summary>
 		protected virtual void WireListModel() {
-            ListModel.add_OnClear(OnListCleared);
-            ListModel.add_OnDestroyed(OnListDestroyed);
-            ListModel.add_OnElementAdded(OnElementAdded);
-			ListModel.add_OnElementRemoved(OnElementRemoved);
+            ListModel.OnClear += OnListCleared;
+            ListModel.OnDestroyed += OnListDestroyed;
+            ListModel.OnElementAdded += OnElementAdded;
+			ListModel.OnElementRemoved += OnElementRemoved;
 
 			OnWireListModel ();
 		}
@@ -85,10 +65,10 @@ namespace quarefen.core {
         /// Must run while ListModel still holds the old model, since it removes handlers from it.
         /// </summary>
         protected virtual void UnwireListModel() {
-            ListModel.remove_OnClear(OnListCleared);
-            ListModel.remove_OnDestroyed(OnListDestroyed);
-            ListModel.remove_OnElementAdded(OnElementAdded);
-            ListModel.remove_OnElementRemoved(OnElementRemoved);
+            ListModel.OnClear -= OnListCleared;
+            ListModel.OnDestroyed -= OnListDestroyed;
+            ListModel.OnElementAdded -= OnElementAdded;
+            ListModel.OnElementRemoved -= OnElementRemoved;
 
 			OnUnwireListModel ();
 		}
