@@ -78,7 +78,11 @@ namespace tests {
 		public void PauseStopsTheRunResumeCountsDownRestartBeginsAgainQuitLeaves() => Isolated.Run(() => {
 			Play play = Menu("--no-ads");
 			play.Do("click playButton", "wait 3", "drag 10 0 0.1", "wait 2");
-			string paused = play.Do("click pauseButton", "wait 2", "screen");
+			// Gold counting up on the HUD (a reward's) goes on after the pause.
+			ScoreText hud = (ScoreText)SceneKit.Get(UIManager.Instance.GameUI, "scoreText");
+			int gold = hud.Gold;
+			UIManager.Instance.GameUI.AddGolds(30);
+			string paused = play.Do("wait 0.5", "click pauseButton", "wait 2", "screen");
 			float score = Game.currentScore;
 			Assert.Equal(0f, Time.timeScale);
 			Assert.Contains("screen pausePanel", paused);
@@ -90,6 +94,7 @@ namespace tests {
 			Assert.Contains("screen pausePanel", play.Do("key Escape", "wait 1", "screen"));
 			Assert.DoesNotContain("screen pausePanel", play.Do("key Escape", "wait 2", "screen"));
 			Assert.Equal(1f, Time.timeScale);
+			Assert.Equal(gold + 30, hud.Gold);
 			play.Do("pause", "resume");
 			Assert.Equal(0f, Time.timeScale);
 			string restarted = play.Do("click restartButton", "wait 1", "screen");

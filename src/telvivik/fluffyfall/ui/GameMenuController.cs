@@ -109,6 +109,7 @@ namespace telvivik.fluffyfall.ui
         /// </summary>
         private bool canPause;
         private bool hintEnabled;
+        private Coroutine pauseExitCountDown;
         #endregion
 
         #region MonoBehaviour_Methods
@@ -168,7 +169,10 @@ namespace telvivik.fluffyfall.ui
 
             isPaused = true;
             // Stops a running unpause countdown so it cannot call UnPause after this pause.
-            StopAllCoroutines();
+            if (pauseExitCountDown != null)
+            {
+                StopCoroutine(pauseExitCountDown);
+            }
             pauseCountDownAnimator.SetTrigger(RESET_COUNTDOWN);
             hintPanel.gameObject.SetActive(false);
             pausePanel.Show();
@@ -185,7 +189,7 @@ namespace telvivik.fluffyfall.ui
             isPaused = false;
             pausePanel.Hide();
             // The game resumes only after the countdown, not when the panel hides.
-            StartCoroutine(PauseExitCountDown());
+            pauseExitCountDown = StartCoroutine(PauseExitCountDown());
 
             pauseButton.onClick.RemoveAllListeners();
             pauseButton.onClick.AddListener(() => { DoPause(); });
@@ -217,6 +221,7 @@ namespace telvivik.fluffyfall.ui
 
         private void DoQuit()
         {
+            isPaused = false;
             pausePanel.Hide();
 
             pauseButton.onClick.RemoveAllListeners();
