@@ -19,7 +19,7 @@ using VoxelBusters.NativePlugins;
 using Xunit;
 
 namespace tests {
-	/// <summary>The settings screen, the reset, the app going to the background and back, the rainbow day, the music and the buttons' sounds.</summary>
+	/// <summary>The settings screen, the reset, the back key on stacked dialogs, the app going to the background and back, the rainbow day, the music and the buttons' sounds.</summary>
 	public class SettingsTests {
 		static SaveService Saves => Services.GetService<SaveService>();
 		static Settings Current => Saves.Global.content.settings;
@@ -124,6 +124,23 @@ namespace tests {
 				play.Do("wait 1");
 				Assert.NotNull(UnityEngine.Object.FindObjectOfType<IntroController>());
 				Assert.Contains("APPLICATIONMANAGER :: ENTER STATE Game", play.Do("wait 4"));
+			});
+		}
+
+		[Fact]
+		public void TheBackKeyAnswersOnlyTheTopDialog() {
+			Isolated.Run(FirstStart);
+			Isolated.Run(() => {
+				Play play = Menu("--no-ads");
+				string quit = "text dialogMessageText: " + DataManager.Instance.Translation["QUIT GAME"];
+				Assert.Contains(quit, play.Do("key Escape", "wait 1", "screen"));
+				bool answered = false;
+				telvivik.fluffyfall.ui.UIManager.Instance.Popup.DisplayPopup("Second", "OK", () => answered = true);
+				string left = play.Do("wait 1", "key Escape", "wait 1", "screen");
+				Assert.True(answered);
+				Assert.DoesNotContain("text dialogMessageText: Second", left);
+				Assert.Contains(quit, left);
+				Assert.DoesNotContain(quit, play.Do("key Escape", "wait 1", "screen"));
 			});
 		}
 

@@ -110,6 +110,9 @@ namespace telvivik.fluffyfall.ui
 
         private void HideDialog()
         {
+            // Neither the buttons nor the back key answer while it hides, so a callback runs once.
+            enabled = false;
+            dialogOk.interactable = dialogCancel.interactable = dialogClose.interactable = false;
             GetComponent<Image>().DOColor(new Color(0, 0, 0, 0), 0.1f);
             // The object is destroyed after the 0.1 second shrink, so this instance can't be shown
             // again.
@@ -118,9 +121,9 @@ namespace telvivik.fluffyfall.ui
 
         private void Update()
         {
-            // Escape, the Android back key, acts on the first visible button: close, then cancel,
-            // then OK.
-            if (Input.GetKeyUp(KeyCode.Escape))
+            // Escape, the Android back key, acts on the top popup only, the last one added beside
+            // it: on its first visible button, close, then cancel, then OK.
+            if (Input.GetKeyUp(KeyCode.Escape) && transform.GetSiblingIndex() == transform.parent.childCount - 1)
             {
                 // This log reads dialogClose before the null check that follows it.
                 Kilogger.Debug("esc key up : "+dialogClose.gameObject.activeInHierarchy);
