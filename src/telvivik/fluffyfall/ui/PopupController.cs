@@ -12,6 +12,8 @@ namespace telvivik.fluffyfall.ui
         [SerializeField]
         private Popup popupTemplate;
         private Image underImage;
+        // Popups shown and not yet answered; the dimmer stays while one is left.
+        private int shownPopups;
 
 
         [SerializeField]
@@ -62,31 +64,35 @@ namespace telvivik.fluffyfall.ui
             // Every call creates a new popup; several calls stack dialogs over one shared dimmer.
             var popup = Instantiate(popupTemplate, transform);
             underImage.gameObject.SetActive(true);
-            // The dimmer is switched off before the caller's callback, so the callback can open
-            // another popup and turn it back on.
-            popup.DisplayPopup(message, ok, () => { underImage.gameObject.SetActive(false); callback(); });
+            shownPopups++;
+            // The dimmer is switched off, once no other popup is left, before the caller's
+            // callback, so the callback can open another popup and turn it back on.
+            popup.DisplayPopup(message, ok, () => { underImage.gameObject.SetActive(--shownPopups > 0); callback(); });
         }
 
         public void DisplayDialog(string message, string ok, string cancel, Action<bool> callback)
         {
             var popup = Instantiate(popupTemplate, transform);
             underImage.gameObject.SetActive(true);
-            popup.DisplayDialog(message, ok, cancel, (result) => { underImage.gameObject.SetActive(false); callback(result); });
+            shownPopups++;
+            popup.DisplayDialog(message, ok, cancel, (result) => { underImage.gameObject.SetActive(--shownPopups > 0); callback(result); });
         }
 
         public void DisplayClosableDialog(string message, string choice1, string choice2, Action<bool> choiceCallback, Action closeCallback)
         {
             var popup = Instantiate(popupTemplate, transform);
             underImage.gameObject.SetActive(true);
-            // Both the choice path and the close path must turn the dimmer off.
-            popup.DisplayClosableDialog(message, choice1, choice2, (result) => { underImage.gameObject.SetActive(false); choiceCallback(result); }, () => { underImage.gameObject.SetActive(false); closeCallback(); });
+            shownPopups++;
+            // Both the choice path and the close path must count the popup answered.
+            popup.DisplayClosableDialog(message, choice1, choice2, (result) => { underImage.gameObject.SetActive(--shownPopups > 0); choiceCallback(result); }, () => { underImage.gameObject.SetActive(--shownPopups > 0); closeCallback(); });
         }
 
         public void DisplayClosableDialog(string message, string choice1, string choice2, Action<bool> choiceCallback, Action closeCallback, Color choice1Color, Color choice2Color)
         {
             var popup = Instantiate(popupTemplate, transform);
             underImage.gameObject.SetActive(true);
-            popup.DisplayClosableDialog(message, choice1, choice2, (result) => { underImage.gameObject.SetActive(false); choiceCallback(result); }, () => { underImage.gameObject.SetActive(false); closeCallback(); }, choice1Color, choice2Color);
+            shownPopups++;
+            popup.DisplayClosableDialog(message, choice1, choice2, (result) => { underImage.gameObject.SetActive(--shownPopups > 0); choiceCallback(result); }, () => { underImage.gameObject.SetActive(--shownPopups > 0); closeCallback(); }, choice1Color, choice2Color);
         }
     }
 }
