@@ -40,9 +40,11 @@ namespace tests {
 		public void BrowseFollowsTheFocusedSkinAndTheThemeStrip() => Isolated.Run(() => {
 			Play play = Menu(0, new[] { "Bouncy" }, "--no-ads");
 			Saves.Save.SetCurrentSkin(Skin("Bouncy").guid);
+			Skin("Bouncy").attributes.Add(telvivik.fluffyfall.skins.Attribute.goldProbaUp);
 			string opened = play.Do("click galleryButton", "wait 2", "screen");
 			Assert.Equal("Bouncy", World.FocusedSkin.name);
 			Assert.Contains("text fluffyName: Bouncy", opened);
+			Assert.Contains("text descriptionName: Bouncy: bounces off the walls / More gold coins", opened);
 			Assert.Contains("text fluffiesCounter: 2/5", opened);
 			Assert.Contains("text rainbowCount: 0", opened);
 			Assert.Contains("text themeCount: 2/2", opened);

@@ -67,8 +67,9 @@ namespace telvivik.fluffyfall.ui {
             if(!isShinyAndOwned && hideDescriptionIfNotShiny)
                 descriptionName.enabled = false;
             string att = string.Empty;
+            // One line for each attribute.
             foreach(var item in skin.attributes)
-                att = telvivik.fluffyfall.data.DataManager.Instance.Translation[item.GetText ()];
+                att += (att.Length > 0 ? "\n" : string.Empty) + telvivik.fluffyfall.data.DataManager.Instance.Translation[item.GetText ()];
             descriptionName.text = att;
 
             switch(skin.rarity) {
