@@ -79,7 +79,8 @@ namespace telvivik.fluffyfall.gallery {
         }
 
         public void ExitPreview () {
-            itemDisplay.Fluffy.ExitPreview ();
+            if(itemDisplay.Fluffy != null)
+                itemDisplay.Fluffy.ExitPreview ();
         }
 
         public void OnDrawGizmos () {
