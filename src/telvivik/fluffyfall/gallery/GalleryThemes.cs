@@ -105,6 +105,7 @@ namespace telvivik.fluffyfall.gallery
                 if (t == this.transform) continue;
                 Destroy(t.gameObject);
             }
+            themePanels.Clear();
 
             int counter = 0;
             activatedThemesByValue = new Dictionary<ThemeId, int>();
