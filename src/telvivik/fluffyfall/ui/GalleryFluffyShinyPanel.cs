@@ -109,6 +109,7 @@ namespace telvivik.fluffyfall.ui
                 // Shiny not owned: the lock stays visible, yet both buttons still work, toggling a
                 // preview flag instead of the owned shiny flag.
                 lockImage.SetActive(true);
+                normalButton.gameObject.SetActive(true);
                 shinyButton.onClick.AddListener(() =>
                 {
                     selectionImageNormal.SetActive(false);
