@@ -55,7 +55,7 @@ namespace telvivik.fluffyfall.gallery
         {
             dragManager.OnFocusChange += OnFocusChange;
             dragManager.OnMove += OnDragMove;
-            dragManager.OnGalleryHitBorder += OnHitBorder;
+            dragManager.OnGalleryHitBorder += (isRight) => { if (OnHitBorder != null) OnHitBorder(isRight); };
             controlPanel.OnTap += TapAction;
             pool.Generate();
         }
