@@ -29,6 +29,7 @@ namespace telvivik.fluffyfall.gallery {
 
             items = new List<GalleryItem> ();
 
+            dragManager.OnFocusChange -= OnFocusChanged;
             dragManager.OnFocusChange += OnFocusChanged;
             Vector3 position = Vector3.zero;
             // Item i sits at i × itemsOffset locally, e.g. offset (2,0,0) gives x = 0, 2, 4; all
