@@ -79,6 +79,7 @@ namespace telvivik.fluffyfall.gatcha
         telvivik.fluffyfall.skins.Skin wonSkin;
 
         Coroutine updateCoroutine;
+        Coroutine removeGoldCoroutine;
         bool AdButtonClicked = false;
 
         void Awake()
@@ -101,6 +102,8 @@ namespace telvivik.fluffyfall.gatcha
 
             isPerformingGatchaAnim = false;
             this.freeGatcha = freeGatcha;
+            // A count-down still running would write over the gold shown below.
+            if (removeGoldCoroutine != null) StopCoroutine(removeGoldCoroutine);
             this.canRetry = canRetry;
 
             // Removes handlers first so repeated Init calls do not stack duplicate touch
@@ -410,9 +413,8 @@ namespace telvivik.fluffyfall.gatcha
                                 goldWon = (int)reward,
                             });
 
-                            // On error no gold is added, but a 20-gold reward screen is still
-                            // shown; either way the screen closes with Init, which checks gold
-                            // again.
+                            // On error the 20 gold that the reward screen shows are added; either
+                            // way the screen closes with Init, which checks gold again.
                             if (reward != SpinReward.error)
                             {
                                 saveService.Save.AddGold((int)reward);
@@ -436,6 +438,12 @@ namespace telvivik.fluffyfall.gatcha
                             }
                             else
                             {
+                                saveService.Save.AddGold((int)SpinReward.g20);
+                                saveService.SaveGame(saveSuccess =>
+                                {
+                                    Kilogger.Debug("SAVE GAME AFTER AD WATCH : " + saveSuccess);
+                                }, true);
+
                                 UIManager.Instance.WinReward.Show(SpinReward.g20, false, (doubleReward) =>
                                 {
                                     Init();
@@ -522,7 +530,7 @@ namespace telvivik.fluffyfall.gatcha
             {
                 // Counts the label down from the current gold at goldRemovalAnimationSpeed per
                 // step; the loop runs 101 times, so the label ends at startGold minus 100.
-                StartCoroutine(RemoveGold(saveService.Save.Gold));
+                removeGoldCoroutine = StartCoroutine(RemoveGold(saveService.Save.Gold));
             }
         }
 
