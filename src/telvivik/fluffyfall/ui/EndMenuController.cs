@@ -366,7 +366,7 @@ namespace telvivik.fluffyfall.ui
             {
                 ShowButtonsWithAd();
             }
-            else if(DISPLAY_COUNT % 2 == 0 && parameters.replaceMissionAdAvailable && parameters.newMissionAdAvailable )
+            else if(DISPLAY_COUNT % 2 == 0 && (parameters.replaceMissionAdAvailable || parameters.newMissionAdAvailable) )
             {
                 ShowMissionButtons();
             }
@@ -1004,7 +1004,7 @@ namespace telvivik.fluffyfall.ui
                     {
                         if(pointcutEvent != null){
                             pointcutEvent.triggered = true;
-                            pointcutEvent.skipped = false;
+                            pointcutEvent.skipped = true;
                             quarefen.core.Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
                             pointcutEvent = null;
                         }
@@ -1362,8 +1362,8 @@ namespace telvivik.fluffyfall.ui
                                 pointcutEvent = null;
                             }
 
-                            // An error result from the card game still shows a 20 gold popup, but
-                            // no gold is saved, and the amount passed on is the error value.
+                            // An error result from the card game gives the 20 gold that its popup
+                            // shows.
                             if (reward != SpinReward.error)
                             {
                                 //ADD GOLD
@@ -1386,10 +1386,16 @@ namespace telvivik.fluffyfall.ui
                             }
                             else
                             {
+                                saveService.Save.AddGold((int)SpinReward.g20);
+                                saveService.SaveGame((saveSuccess) =>
+                                {
+                                    Kilogger.Debug("SAVE GAME AFTER AD WATCH : " + saveSuccess);
+                                }, true);
+
                                 UIManager.Instance.WinReward.Show(SpinReward.g20, false, (doubleReward) =>
                                 {
                                     parameters.goldAdWatched = true;
-                                    OnRewardUsed((int)reward);
+                                    OnRewardUsed((int)SpinReward.g20);
                                 });
                             }
 
