@@ -90,7 +90,7 @@ namespace telvivik.fluffyfall.ui
 
 				if ( blockingPanel )
 				{
-					blockingPanel.SetActive ( false );
+					blockingPanel.SetActive ( true );
 				}
 			}
 		}
@@ -169,11 +169,15 @@ namespace telvivik.fluffyfall.ui
 
 			if ( newMissionText && newMission )
 			{
-				// Slides the label to minus newMissionPopPos; newMissionStayTime is not used here.
+				// Slides the label to minus newMissionPopPos, keeps it there newMissionStayTime, then
+				// slides it back.
+				float startX = newMissionText.localPosition.x;
 				Sequence s = DOTween.Sequence ();
 				s.Append (
 					newMissionText.DOLocalMoveX ( -newMissionPopPos, newMissionPopTime ).SetEase ( Ease.InOutBack )
 				);
+				s.AppendInterval ( newMissionStayTime );
+				s.Append ( newMissionText.DOLocalMoveX ( startX, newMissionPopTime ).SetEase ( Ease.InOutBack ) );
 			}
 		}
 
