@@ -61,6 +61,7 @@ namespace telvivik.fluffyfall.ui
         private GameObject newgatcha;
 
         private Button button;
+        private Coroutine rainbowDayCoroutine;
 
         public Button Button
         {
@@ -77,6 +78,13 @@ namespace telvivik.fluffyfall.ui
         public void Show()
         {
             SaveService saveService = quarefen.core.Services.GetService<SaveService>();
+
+            // Shown again in case an earlier call hid it for want of gold; the branches below
+            // hide it again if that still holds.
+            gameObject.SetActive(true);
+            // Kills earlier tweens on the secondary image, so repeated Show calls do not stack
+            // shakes and only the affordable state shakes.
+            DOTween.Kill(gatchaButtonImageSecondary.transform, false);
 
             // On the special day the timer and star are shown and the affordability styling is
             // skipped.
@@ -95,9 +103,10 @@ namespace telvivik.fluffyfall.ui
             if (isRainbowDay)
             {
                 newgatcha.gameObject.SetActive(false);
-                // Counts down from the remaining time; the callback is passed but the coroutine
-                // never invokes it.
-                StartCoroutine(UpdateRainbowDayCoroutine(RainbowDayManager.Instance.TimeToRainbowEnd, () =>
+                // Counts down from the remaining time, in place of an earlier count-down; the
+                // callback is passed but the coroutine never invokes it.
+                if (rainbowDayCoroutine != null) StopCoroutine(rainbowDayCoroutine);
+                rainbowDayCoroutine = StartCoroutine(UpdateRainbowDayCoroutine(RainbowDayManager.Instance.TimeToRainbowEnd, () =>
                 {
                 }));
 
@@ -122,9 +131,6 @@ namespace telvivik.fluffyfall.ui
 
                 if (saveService.Save.CanSpend(GatchaManager.GATCHA_COST))
                 {
-                    // Kills earlier tweens on the secondary image before Shake, so repeated Show
-                    // calls do not stack shakes.
-                    DOTween.Kill(gatchaButtonImageSecondary.transform, false);
                     Shake();
                     gatchaButtonImage.color = gatchaButtonColor;
                     gatchaButtonImageSecondary.color = gatchaButtonColorSecondary;
