@@ -52,7 +52,9 @@ namespace telvivik.fluffyfall.ui
         private void InGameResetMissionProgress()
         {
             // The current colour is captured first so the tween can fade the red flash back to it
-            // over half a second.
+            // over half a second; a fade still running is completed first, so it is the colour
+            // before any flash.
+            ingameProgressText.DOKill(true);
             var color = ingameProgressText.color;
             ingameProgressText.color = Color.red;
             ingameProgressText.text = "0";
