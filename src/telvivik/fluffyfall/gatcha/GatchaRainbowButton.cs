@@ -88,6 +88,8 @@ namespace telvivik.fluffyfall.gatcha
                 }
                 else
                 {
+                    // A count that started at days goes on under a day with the time key.
+                    if (!timeToEnd) key = "TIME TO NEXT RAINBOW";
                     text.text = DataManager.Instance.Translation.GetTranslation(key, timeLeft.Hours.ToString("d2") + ":" + timeLeft.Minutes.ToString("d2") + ":" + timeLeft.Seconds.ToString("d2"));
                 }
 
