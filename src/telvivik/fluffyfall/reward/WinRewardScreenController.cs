@@ -219,9 +219,9 @@ namespace telvivik.fluffyfall.reward
 			fluffyRewardAnimator.SetBool (GAIN_IN, false);
 			goldRewardAnimator.SetBool (GAIN_IN, false);
 
-			// Gives the GainIn-off animations half a second before the objects are deactivated;
-			// goldRewardGO itself stays active.
+			// Gives the GainIn-off animations half a second before the objects are deactivated.
 			yield return new WaitForSeconds (0.5f);
+			goldRewardGO.SetActive (false);
 			fluffyRewardGO.SetActive (false);
 			activationGO.SetActive (false);
 		}
