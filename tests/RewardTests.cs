@@ -139,6 +139,29 @@ namespace tests {
 		}
 
 		[Fact]
+		public void AMissionCountAchievementCompletesAtItsCountAndWithOneTypeUnlockedTheNextMissionIsOfThatType() {
+			Isolated.Run(() => Install(() => { Missions.NewMission(); Missions.ApplyChanges(); }));
+			Isolated.Run(() => {
+				Play play = Later("--no-ads");
+				var current = Missions.CurrentMission;
+				foreach (var other in ((telvivik.fluffyfall.missions.Missions)SceneKit.Get(Missions, "missions")).missions.Where(m => m.type != current.type)) other.unlockScore = 100000;
+				play.Do("click playButton", "wait 3");
+				Assert.Contains("text mainText: Mission complete", Run(play, 5f));
+				play.Do("click mainBigButton", "wait 1", "click okButton", "wait 2");
+				var count = SceneKit.Asset<telvivik.fluffyfall.achievements.Achievements>("Missions/Achievements").objectives.Single(o => o.name == "missions");
+				Assert.True(Saves.Save.GetAchievementObjectiveSave(count).steps[0].completed);
+
+				MissionSave save = (MissionSave)SceneKit.Get(Missions, "missionSave");
+				save.lastRewardTime = DateTime.UtcNow.AddHours(-3).ToBinary();
+				SceneKit.Set(Missions, "missionSave", save);
+				play.Do("click playAgainButton", "wait 1");
+				Assert.True(System.Threading.Tasks.Task.Run(() => Run(play)).Wait(TimeSpan.FromSeconds(30)), "the end screen draws a new mission");
+				Assert.True(Missions.IsMissionActive);
+				Assert.Equal(current.type, Missions.CurrentMission.type);
+			});
+		}
+
+		[Fact]
 		public void AchievementProgressIsKeptInTheSaveAndReportedOnceSignedIn() {
 			Isolated.Run(() => Install());
 			Isolated.Run(() => {

@@ -299,12 +299,14 @@ namespace telvivik.fluffyfall.missions
 
 			int rand = UnityEngine.Random.Range(0, missions.missions.Count);
 
+			// The current mission's type is avoided only while an unlocked mission of another type exists.
+			bool otherTypeUnlocked = missions.missions.Any(m => (currentMission == null || m.type != currentMission.type) && m.unlockScore <= saveService.Save.BestScore);
 			bool criteriaNotFilled = false;
 			do
 			{
 				criteriaNotFilled = false;
 				rand = UnityEngine.Random.Range(0, missions.missions.Count);
-				if (currentMission != null && currentMission.type == missions.missions[rand].type)
+				if (otherTypeUnlocked && currentMission != null && currentMission.type == missions.missions[rand].type)
 				{
 					criteriaNotFilled = true;
 				}
@@ -1093,7 +1095,7 @@ namespace telvivik.fluffyfall.missions
 					}
 
 					bool wasCompleted = stepSave.completed;
-					if (save.progress > stepObjective.objective)
+					if (save.progress >= stepObjective.objective)
 					{
 						stepSave.completed = true;
 					}
@@ -1236,7 +1238,7 @@ namespace telvivik.fluffyfall.missions
 							continue;
 						}
 
-						if (save.progress > stepObjective.objective)
+						if (save.progress >= stepObjective.objective)
 						{
 							Kilogger.Debug("ACHIEVEMENTS :: MARKING " + stepObjective.name + " COMPLETED");
 							stepSave.completed = true;
