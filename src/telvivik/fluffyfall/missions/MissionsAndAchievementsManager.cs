@@ -49,6 +49,7 @@ namespace telvivik.fluffyfall.missions
 		private SaveService saveService;
 
 		[Header("Rotation")]
+		[SerializeField]
 		private float rotationFloor;
 
 		private Missions.Mission currentMission;
@@ -60,6 +61,8 @@ namespace telvivik.fluffyfall.missions
 		private bool missionProgressStarted;
 
 		private bool hit = false;
+
+		private bool achievement_Hit = false;
 
 		private float mission_WholePoint = 0.0f;
 
@@ -934,7 +937,7 @@ namespace telvivik.fluffyfall.missions
 
 			Achievement_OnObstacleHitInternal += () =>
 			{
-				hit = true;
+				achievement_Hit = true;
 			};
 
 			Achievement_OnPointScoredInternal += (amount) =>
@@ -944,11 +947,11 @@ namespace telvivik.fluffyfall.missions
 
 				if (achievement_WholePoint >= 1f)
 				{
-					if (!hit)
+					if (!achievement_Hit)
 					{
 						Achievement_OnPerfectTube();
 					}
-					hit = false;
+					achievement_Hit = false;
 					achievement_WholePoint = 0f;
 				}
 			};
@@ -1162,6 +1165,8 @@ namespace telvivik.fluffyfall.missions
 					else
 					{
 						Kilogger.Debug("ACHIEVEMENTS MANAGER :: ERROR WHEN UPDATING ACHIEVEMENT " + stepObjective.name);
+						// Nothing was reported, so the same progress is sent again next time.
+						stepSave.LastReported = 0f;
 					}
 				});
 			}
