@@ -66,8 +66,10 @@ namespace tests {
 			Assert.True(Saves.Save.Gold > 0);
 			Assert.Contains("text Goldtext: " + Saves.Save.Gold + " G", play.Do("screen"));
 
+			float x = Fluffy.localPosition.x, steered = 200f / Screen.height * 50f;
 			play.Do("drag 200 0 0.3", "wait 0.5");
 			Assert.InRange(Fluffy.localPosition.x, 2f, 15f);
+			Assert.InRange(Fluffy.localPosition.x - x, steered * 0.97f, steered * 1.03f);
 			string end = Die(play);
 			Assert.Contains("GAME MANAGER :: ON GAME LOST", play.Log);
 			Assert.False(Game.Ingame);

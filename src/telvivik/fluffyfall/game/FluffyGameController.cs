@@ -230,6 +230,7 @@ namespace telvivik.fluffyfall.game {
 		/// </summary>
 		private void OnEnable() {
 			HasMoved = false;
+			lastRotation = transform.rotation;
 
 			// instantly reset bone to current position the the fluffy's rigidbody
 			// to avoid physics issues
@@ -314,8 +315,8 @@ namespace telvivik.fluffyfall.game {
 		}
 
 		private void UpdateRotation() {
-			// Angle change since last frame feeds rotation missions; lastRotation starts as the
-			// default quaternion on the first frame.
+			// Angle change since last frame feeds rotation missions; lastRotation is taken on
+			// enable, so the first frame counts no turn.
 			float deltaAngle = Quaternion.Angle(transform.rotation, lastRotation);
 			MissionsAndAchievementsManager.Instance.OnFluffyRotation(Mathf.Abs(deltaAngle));
 			lastRotation = transform.rotation;
@@ -394,6 +395,7 @@ namespace telvivik.fluffyfall.game {
 				inputConsumed = false;
 				computedDelta = Vector3.zero;
 				mouseVelocity = Vector3.zero;
+				timeSinceConsumed = 0;
 			}
 
 			// Without smoothMouse the raw pointer is used and the Lerp/Damp results are ignored.
@@ -410,10 +412,11 @@ namespace telvivik.fluffyfall.game {
 			// gives 0.5.
 			target *= sensivity * 50;
 			computedDelta += target;
+			timeSinceConsumed += Time.deltaTime;
 
-			// Delta over frame time gives a speed, capped at 200 to avoid launches after hitches
-			// or long frames.
-			mouseVelocity += target / Time.deltaTime;
+			// Delta over the time since the last physics step gives a speed, capped at 200 to
+			// avoid launches after hitches or long frames.
+			mouseVelocity = computedDelta / timeSinceConsumed;
 			mouseVelocity = Vector3.ClampMagnitude(mouseVelocity, 200F);
 		}
 
