@@ -96,6 +96,8 @@ namespace tests {
 				Play play = Accepted("--no-ads");
 				Assert.Contains("text wonText: Challenge won!", play.Do("wait 3", "screen"));
 				Assert.True(Challenge.Won);
+				// Won, the creature eases to rest; the bones, steered sideways only, gain no fall speed from the body's easing.
+				Assert.All((System.Collections.Generic.List<Rigidbody>)host.SceneKit.Get(Game.Fluffy.GetComponent<FluffyIdleController>(), "bones"), b => Assert.Equal(0f, b.velocity.y));
 				string reveal = play.Do("wait 2", "screen");
 				Assert.Contains("screen TurnaroundScreen\n  button okButton\n  text skinName: Starry", reveal.Replace("\r", ""));
 				Assert.True(Starry.IsOwned);

@@ -14,6 +14,7 @@ namespace telvivik.fluffyfall.game
 
         Rigidbody fluffyRgbd;
         Vector3 acceleration;
+        Vector3[] bonesAcceleration;
         [SerializeField]
         float timeToIdle;
         [SerializeField]
@@ -30,6 +31,7 @@ namespace telvivik.fluffyfall.game
         private void Awake()
         {
             fluffyRgbd = GetComponent<Rigidbody>();
+            bonesAcceleration = new Vector3[bones.Count];
         }
 
         void OnEnable()
@@ -66,11 +68,12 @@ namespace telvivik.fluffyfall.game
         {
             fluffyRgbd.velocity = Vector3.SmoothDamp(fluffyRgbd.velocity, Vector3.zero, ref acceleration, timeToIdle);
             
+            int idx = 0;
             foreach (var bone in bones)
             {
-                // One shared acceleration ref is used for the body and all bones, so their damping
-                // influences each other.
-                bone.velocity = Vector3.SmoothDamp(bone.velocity, Vector3.zero, ref acceleration, timeToIdle);
+                // Each bone eases out with its own acceleration ref, apart from the body's.
+                bone.velocity = Vector3.SmoothDamp(bone.velocity, Vector3.zero, ref bonesAcceleration[idx], timeToIdle);
+                ++idx;
             }
         }
 
