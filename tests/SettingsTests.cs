@@ -188,6 +188,9 @@ namespace tests {
 				data.RainbowCrontab = "0 0 * * " + (int)DateTime.Now.AddDays(3).DayOfWeek;
 				Assert.Equal(DateTime.Now.Date.AddDays(3), RainbowDayManager.Instance.NextRainbowDay);
 				Assert.False(RainbowDayManager.Instance.IsRainbowDay);
+				// A noon rule, the day after its rainbow day: the next one is a week later.
+				data.RainbowCrontab = "0 12 * * " + (int)DateTime.Now.AddDays(-1).DayOfWeek;
+				Assert.Equal(DateTime.Now.Date.AddDays(6), RainbowDayManager.Instance.NextRainbowDay);
 			});
 		}
 

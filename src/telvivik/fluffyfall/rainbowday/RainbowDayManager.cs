@@ -81,9 +81,9 @@ namespace telvivik.fluffyfall.rainbowday
                     RainbowDaysRemoteData data = RemoteModels.GetRemoteModel<RainbowDaysRemoteData>();
                     CrontabSchedule schedule = CrontabSchedule.Parse(data.RainbowCrontab);
                     // NCrontab returns the next occurrence strictly after the base time. Starting
-                    // from yesterday's midnight means an occurrence at 00:00 today is still
-                    // counted.
-                    DateTime cronRainbowDay = schedule.GetNextOccurrence(DateTime.Now.AddDays(-1).Date).Date;
+                    // a minute before today's midnight means an occurrence at 00:00 today is still
+                    // counted, and none of yesterday's is.
+                    DateTime cronRainbowDay = schedule.GetNextOccurrence(DateTime.Now.Date.AddMinutes(-1)).Date;
                     // The earlier of the two sources wins. If either block throws, the other
                     // block's result still stands.
                     if (specificRainbowDay > cronRainbowDay)
