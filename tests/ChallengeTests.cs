@@ -145,6 +145,25 @@ namespace tests {
 		}
 
 		[Fact]
+		public void WithoutLivesTheOfferPlaysAnAdAndAnAdThatDoesNotPlayDeclinesOnce() {
+			Isolated.Run(ThreeRuns);
+			Isolated.Run(() => {
+				Play play = Menu();
+				Saves.Save.ChallengeRemainingLifes = 0;
+				Saves.Save.LastChallengeDatetime = DateTime.Now;
+				Assert.Contains("button challengeAdsButton", play.Do("wait 3", "click playButton", "wait 1", "screen"));
+				var hud = telvivik.fluffyfall.ui.UIManager.Instance.GameUI.ChallengeHUD;
+				Action<bool> handle = hud.OnChallengeAccepted;
+				int declined = 0;
+				hud.OnChallengeAccepted = accepted => { if (!accepted) declined++; handle(accepted); };
+				VoxelBusters.NativePlugins.NetworkConnectivity.Offline = true;
+				play.Do("click challengeAdsButton", "wait 6");
+				Assert.Equal(1, declined);
+				Assert.False(Challenge.Accepted);
+			});
+		}
+
+		[Fact]
 		public void AFailedChallengeIsRetriedThroughAnAdThenForFreeThenEnds() {
 			Isolated.Run(ThreeRuns);
 			Isolated.Run(() => {

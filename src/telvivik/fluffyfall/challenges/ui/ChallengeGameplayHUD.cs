@@ -184,8 +184,9 @@ namespace telvivik.fluffyfall.challenges.ui
                 challengeButtonAds.button.onClick.AddListener(() =>
                 {
                     // Listeners are removed at once so the rewarded ad can only be requested once
-                    // per showing.
+                    // per showing, and the countdown is killed so it cannot decline again.
                     challengeButtonAds.button.onClick.RemoveAllListeners();
+                    challengeButtonAds.time.DOKill();
 
                     // The game stays paused while the ad plays and resumes in the ad callback
                     // whether or not it completed.
@@ -216,7 +217,7 @@ namespace telvivik.fluffyfall.challenges.ui
                         }
                         else
                         {
-                            startChallengePointcut.skipped = false;
+                            startChallengePointcut.skipped = true;
                             Services.GetService<AnalyticsService>().SendEvent(startChallengePointcut);
                             startChallengePointcut = null;
                             OnChallengeAccepted?.Invoke(false);
