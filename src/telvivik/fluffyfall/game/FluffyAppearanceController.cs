@@ -310,8 +310,9 @@ namespace telvivik.fluffyfall.game
         void Sleep()
         {
             // Stops every coroutine on this component, including pending death callbacks and
-            // delayed actions.
+            // delayed actions; the blink handle is cleared so blinking can start again.
             StopAllCoroutines();
+            blinkCoroutine = null;
             faceMaterial.SetFloat(FLUFFY_FACE, SLEEP);
         }
         public void SetSkin(Skin skin, bool enableAura = false, bool enableArrow = false)
@@ -417,6 +418,7 @@ namespace telvivik.fluffyfall.game
             // Clears every DOTween tween in the game, not only the ones on this character.
             DOTween.Clear();
             StopAllCoroutines();
+            blinkCoroutine = null;
             FluffyRenderer.enabled = true;
             if (deathMaterial)
             {
@@ -426,9 +428,8 @@ namespace telvivik.fluffyfall.game
             if (gameMaterial)
             {
                 FluffyRenderer.material = gameMaterial;
-                // Ice is cleared on the death material, while SetIceLevel writes to the game
-                // material. The game material keeps its ice value here.
-                deathMaterial.SetFloat(FLUFFY_ICE, 0);
+                // Ice is cleared on the game material, where SetIceLevel writes it.
+                gameMaterial.SetFloat(FLUFFY_ICE, 0);
             }
 
             if (galleryMaterial)
@@ -588,11 +589,12 @@ namespace telvivik.fluffyfall.game
                 ()=> deathMaterial.GetFloat(FLUFFY_LASER),
                 (float f)=> deathMaterial.SetFloat(FLUFFY_LASER, f),
                 1, 1);
-            // The delay is burnDeathDelay as well; laserDeathDelay is not read here.
+            // The common death sequence starts after laserDeathDelay, so the laser can play out
+            // first.
             DelayAction(()=>
             {
                 Death(callback);
-            }, burnDeathDelay);
+            }, laserDeathDelay);
         }
 
         public void Sawed(Action callback)
