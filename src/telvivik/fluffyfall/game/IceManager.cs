@@ -51,12 +51,15 @@ namespace telvivik.fluffyfall.game
         }
 
         /// <summary>
-        /// Only the fade-out is stopped, so a running fade-in keeps adding ice after the reset.
+        /// Stops the fill and the fade-out, so no ice is added after the reset.
         /// </summary>
         public void ResetIce()
         {
             if(IceFadeOutCoroutine != null)
                 StopCoroutine(IceFadeOutCoroutine);
+            if(IceFadeInCoroutine != null)
+                StopCoroutine(IceFadeInCoroutine);
+            IceFadeOutCoroutine = null;
 
             UpdateIceLevel(0);
         }
@@ -81,14 +84,14 @@ namespace telvivik.fluffyfall.game
         }
 
         /// <summary>
-        /// Adds a direct amount, clamped to [0,1], and starts a fade-out only if none has been
-        /// started yet.
+        /// Adds a direct amount, clamped to [0,1], and starts a fade-out only if none is set to
+        /// run.
         /// </summary>
         public void AddIce(float amount)
         {
             UpdateIceLevel(Mathf.Clamp(currentIceFill + amount, 0, 1));
-            // The handle is never cleared when a fade-out ends, so after the first fade-out this
-            // branch no longer starts one.
+            // The handle is cleared when a fade-out ends or is reset, so a later amount decays
+            // too.
             if (IceFadeOutCoroutine == null)
                 IceFadeOutCoroutine = StartCoroutine(FadeOutIce());
         }
@@ -143,6 +146,7 @@ namespace telvivik.fluffyfall.game
                     break;
                 fadeOutfillStep = Time.deltaTime / IceFadeOutTime;
             }
+            IceFadeOutCoroutine = null;
         }
 
         void UpdateIceLevel(float newFillRate)
