@@ -167,6 +167,10 @@ namespace telvivik.fluffyfall.luckyspin
                 yield return new WaitForEndOfFrame();
             }
 
+            // The arrow has landed on the slot announced to onPrizeSet; the float angle read back
+            // can fall just short of a slot's edge.
+            currentRewardIndex = randomGiftIndex;
+
             SlotMachineWin.Play();
 
             // Turns the glow onto the slot under the arrow.
@@ -189,8 +193,7 @@ namespace telvivik.fluffyfall.luckyspin
 
             if (callback != null)
             {
-                // Pays the slot read from the final arrow angle, not the randomGiftIndex given to
-                // onPrizeSet.
+                // Pays the slot the arrow landed on, the one given to onPrizeSet.
                 callback(rewards[currentRewardIndex]);
             }
 
