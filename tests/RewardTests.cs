@@ -143,6 +143,7 @@ namespace tests {
 			Isolated.Run(() => Install(() => { Missions.NewMission(); Missions.ApplyChanges(); }));
 			Isolated.Run(() => {
 				Play play = Later("--no-ads");
+				// Only the current mission's type is unlocked by the best score.
 				var current = Missions.CurrentMission;
 				foreach (var other in ((telvivik.fluffyfall.missions.Missions)SceneKit.Get(Missions, "missions")).missions.Where(m => m.type != current.type)) other.unlockScore = 100000;
 				play.Do("click playButton", "wait 3");

@@ -69,6 +69,7 @@ namespace tests {
 			float x = Fluffy.localPosition.x, steered = 200f / Screen.height * 50f;
 			play.Do("drag 200 0 0.3", "wait 0.5");
 			Assert.InRange(Fluffy.localPosition.x, 2f, 15f);
+			// It moves as far as the pointer, 60 frames a second against 50 physics steps.
 			Assert.InRange(Fluffy.localPosition.x - x, steered * 0.97f, steered * 1.03f);
 			string end = Die(play);
 			Assert.Contains("GAME MANAGER :: ON GAME LOST", play.Log);
