@@ -85,6 +85,11 @@ namespace tests {
 			var copy = ScriptableObject.CreateInstance<telvivik.fluffyfall.services.save.v1_0_13.Save>();
 			JsonUtility.FromJsonOverwrite("{\"content\": {\"skins\": [{\"skinId\": \"lemon\", \"isShiny\": true, \"isOwnedByIAP\": true}]}}", copy);
 			copy.CopyContent(source, true);
+			var objective = new telvivik.fluffyfall.achievements.Achievements.AchievementObjective { id = "a1", steps = new List<telvivik.fluffyfall.achievements.Achievements.AchievementStep>() };
+			copy.GetAchievementObjectiveSave(objective).progress = 5;
+			copy.GlobalAchievementsObjectivesSave.deaths.Add(telvivik.fluffyfall.missions.MissionsAndAchievementsManager.DeathType.Laser);
+			Assert.Equal(0, source.GetAchievementObjectiveSave(objective).progress);
+			Assert.Empty(source.GlobalAchievementsObjectivesSave.deaths);
 			Assert.Equal(9, copy.GamesCount);
 			Assert.Equal(3, copy.GetIteration(new telvivik.fluffyfall.missions.Missions.Mission { guid = "m1" }).iteration);
 			Assert.True(copy.GetChallengeSave("c1").completed);

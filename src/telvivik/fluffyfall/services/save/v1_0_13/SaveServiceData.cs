@@ -154,8 +154,8 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
                 }
             }
 
-            // Achievement lists and mission, and the challenge records in the new list, are shared
-            // by reference with the source.
+            // The lists are new, so progress made on the copy does not reach the source; the
+            // challenge records in the new list are shared with it.
             content = new Content()
             {
                 version = save.content.version,
@@ -168,8 +168,8 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
                 totalPlayTime = save.content.totalPlayTime,
                 rewards = new List<RewardSave>(save.content.rewards),
                 userID = save.content.userID,
-                achievementObjectivesSaves = save.content.achievementObjectivesSaves,
-                globalAchievementsObjectivesSave = save.content.globalAchievementsObjectivesSave,
+                achievementObjectivesSaves = new List<AchievementObjectiveSave>(save.content.achievementObjectivesSaves),
+                globalAchievementsObjectivesSave = new GlobalAchievementsObjectiveSave() { deaths = new List<MissionsAndAchievementsManager.DeathType>(save.content.globalAchievementsObjectivesSave.deaths) },
                 mission = save.content.mission,
                 missionsIteration = new List<MissionIteration>(save.content.missionsIteration),
                 lastClaimDate = save.content.lastClaimDate,
