@@ -15,17 +15,17 @@ namespace quarefen.logger{
 		/// </summary>
 		protected override void Append(LoggingEvent loggingEvent){
 			if (
-				loggingEvent.Level == log4net.Core.Level.Alert ||
-				loggingEvent.Level == log4net.Core.Level.Critical ||
-				loggingEvent.Level == log4net.Core.Level.Emergency ||
-				loggingEvent.Level == log4net.Core.Level.Fatal ||
-				loggingEvent.Level == log4net.Core.Level.Severe ||
-				loggingEvent.Level == log4net.Core.Level.Error
+				loggingEvent.Level == Level.Alert ||
+				loggingEvent.Level == Level.Critical ||
+				loggingEvent.Level == Level.Emergency ||
+				loggingEvent.Level == Level.Fatal ||
+				loggingEvent.Level == Level.Severe ||
+				loggingEvent.Level == Level.Error
 			) {
 				Debug.LogError(loggingEvent.RenderedMessage);
 
 			} else if (
-				loggingEvent.Level == log4net.Core.Level.Warn
+				loggingEvent.Level == Level.Warn
 			) {
 				Debug.LogWarning(loggingEvent.RenderedMessage);
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Firebase.Analytics;
 
 namespace quarefen.services.analytics
@@ -57,8 +58,7 @@ namespace quarefen.services.analytics
             if(header)
             {   
                 // Header parameters come first, then this event's own.
-                Parameter[] result = System.Linq.Enumerable.ToArray<Parameter>(System.Linq.Enumerable.Concat<Parameter>(header.Parameters, Parameters));
-                return result;
+                return header.Parameters.Concat(Parameters).ToArray();
             }
             else
             {

@@ -3,8 +3,17 @@ using UnityEngine;
 
 using quarefen.core;
 using quarefen.scenesmanagement;
+using quarefen.services.analytics;
+using telvivik.fluffyfall.analytics;
+using telvivik.fluffyfall.calendar;
+using telvivik.fluffyfall.game;
+using telvivik.fluffyfall.gatcha;
+using telvivik.fluffyfall.notifications;
+using telvivik.fluffyfall.skins;
+using telvivik.fluffyfall.splash;
 using telvivik.fluffyfall.ui;
 using telvivik.fluffyfall.services.save;
+using telvivik.fluffyfall.services.shader;
 
 namespace quarefen.talvetia.commons
 {
@@ -45,9 +54,9 @@ namespace quarefen.talvetia.commons
         /// </summary>
         private bool splashTimeOver;
         [SerializeField]
-        private telvivik.fluffyfall.splash.SplashProcessNoCloud splashProcessNoCloud;
+        private SplashProcessNoCloud splashProcessNoCloud;
         [SerializeField]
-        private telvivik.fluffyfall.ui.LoadingScreenController loadingScreen;
+        private LoadingScreenController loadingScreen;
 
         [Header("Gatcha")]
         [Space]
@@ -74,7 +83,7 @@ namespace quarefen.talvetia.commons
         #region PRIVATE VARIABLES
         private static ApplicationManager instance;
 
-        telvivik.fluffyfall.skins.Skin skinToFocus;
+        Skin skinToFocus;
         #endregion
 
         #region PROPERTIES
@@ -118,11 +127,11 @@ namespace quarefen.talvetia.commons
             // and it then persists across scene loads.
             DontDestroyOnLoad(this.gameObject);
 
-            quarefen.services.analytics.AnalyticsService analyticsService = Services.GetService<quarefen.services.analytics.AnalyticsService>();
+            AnalyticsService analyticsService = Services.GetService<AnalyticsService>();
 
             // A session event exists before any state runs, so a suspend always has one to fill
             // and send.
-            analyticsService.SetSessionEvent(new telvivik.fluffyfall.analytics.SessionEvent());
+            analyticsService.SetSessionEvent(new SessionEvent());
 
             SetState(ApplicationState.Startup);
         }
@@ -182,7 +191,7 @@ namespace quarefen.talvetia.commons
 
         void OnSplashProcesOver()
         {
-            SaveService saveService = quarefen.core.Services.GetService<SaveService>();
+            SaveService saveService = Services.GetService<SaveService>();
             
             // With the FTUE flag set, the tutorial path runs; otherwise the main menu is loaded.
             if (saveService.Global.content.FTUE)
@@ -239,7 +248,7 @@ namespace quarefen.talvetia.commons
             {
                 UIManager.Instance.InitializeMenuUI();
                 // Notifications are unsubscribed each time the main UI loads, as on resume.
-                telvivik.fluffyfall.notifications.NotificationsManager.Instance.UnsubscribeNotifications();
+                NotificationsManager.Instance.UnsubscribeNotifications();
 
                 if (callback != null)
                 {
@@ -271,7 +280,7 @@ namespace quarefen.talvetia.commons
 
                 AudioManager.Instance.Init();
 
-                SaveService saveService = quarefen.core.Services.GetService<SaveService>();
+                SaveService saveService = Services.GetService<SaveService>();
 
                 // At step 0 the intro scenes play; any other step goes straight to the game.
                 if (saveService.Global.content.FTUEStep == 0)
@@ -287,9 +296,9 @@ namespace quarefen.talvetia.commons
 
         void FTUE_Intro_OnTransistionStart()
         {
-            telvivik.fluffyfall.services.shader.ShadersService shadersService = quarefen.core.Services.GetService<telvivik.fluffyfall.services.shader.ShadersService>();
+            ShadersService shadersService = Services.GetService<ShadersService>();
             // Game shaders are warmed during the intro because the game follows it.
-            shadersService.WarmupCollection(telvivik.fluffyfall.services.shader.ShaderCollection.game);
+            shadersService.WarmupCollection(ShaderCollection.game);
 
             SceneList.Load(introScenes, false, () =>
             {
@@ -318,15 +327,15 @@ namespace quarefen.talvetia.commons
             // once the transition has started.
             SetState(ApplicationState.Gatcha);
 
-            telvivik.fluffyfall.services.shader.ShadersService shadersService = quarefen.core.Services.GetService<telvivik.fluffyfall.services.shader.ShadersService>();
-            shadersService.WarmupCollection(telvivik.fluffyfall.services.shader.ShaderCollection.gatcha);
+            ShadersService shadersService = Services.GetService<ShadersService>();
+            shadersService.WarmupCollection(ShaderCollection.gatcha);
 
             SceneList.Load(GatchaScenes, true, () =>
             {
                 UIManager.Instance.ShowGatchaUI();
                 // The three gatcha entry points differ only in these Init flags: free (true, true,
                 // false), normal (false, true, false), FTUE (false, false, true).
-                FindObjectOfType<telvivik.fluffyfall.gatcha.GatchaMenuManager>().Init(true, true,    false);
+                FindObjectOfType<GatchaMenuManager>().Init(true, true,    false);
                 TransitionPanelManager.Instance.TransitionEnd();
             });
         }
@@ -341,13 +350,13 @@ namespace quarefen.talvetia.commons
         {
             SetState(ApplicationState.Gatcha);
 
-            telvivik.fluffyfall.services.shader.ShadersService shadersService = quarefen.core.Services.GetService<telvivik.fluffyfall.services.shader.ShadersService>();
-            shadersService.WarmupCollection(telvivik.fluffyfall.services.shader.ShaderCollection.gatcha);
+            ShadersService shadersService = Services.GetService<ShadersService>();
+            shadersService.WarmupCollection(ShaderCollection.gatcha);
 
             SceneList.Load(GatchaScenes, true, () =>
             {
                 UIManager.Instance.ShowGatchaUI();
-                FindObjectOfType<telvivik.fluffyfall.gatcha.GatchaMenuManager>().Init(false, true, false);
+                FindObjectOfType<GatchaMenuManager>().Init(false, true, false);
 
                 TransitionPanelManager.Instance.TransitionEnd();
             });
@@ -363,13 +372,13 @@ namespace quarefen.talvetia.commons
         {
             SetState(ApplicationState.Gatcha);
 
-            telvivik.fluffyfall.services.shader.ShadersService shadersService = quarefen.core.Services.GetService<telvivik.fluffyfall.services.shader.ShadersService>();
-            shadersService.WarmupCollection(telvivik.fluffyfall.services.shader.ShaderCollection.gatcha);
+            ShadersService shadersService = Services.GetService<ShadersService>();
+            shadersService.WarmupCollection(ShaderCollection.gatcha);
 
             SceneList.Load(GatchaScenes, true, () =>
             {
                 UIManager.Instance.ShowGatchaUI();
-                FindObjectOfType<telvivik.fluffyfall.gatcha.GatchaMenuManager>().Init(false, false, true);
+                FindObjectOfType<GatchaMenuManager>().Init(false, false, true);
 
                 TransitionPanelManager.Instance.TransitionEnd();
             });
@@ -402,8 +411,8 @@ namespace quarefen.talvetia.commons
         #region MAIN MENU STATE
         public void LoadMainMenu ()
         {
-            telvivik.fluffyfall.services.shader.ShadersService shadersService = quarefen.core.Services.GetService<telvivik.fluffyfall.services.shader.ShadersService>();
-            shadersService.WarmupCollection(telvivik.fluffyfall.services.shader.ShaderCollection.menu);
+            ShadersService shadersService = Services.GetService<ShadersService>();
+            shadersService.WarmupCollection(ShaderCollection.menu);
 
             TransitionPanelManager.Instance.TransitionStart(LoadMainMenuTransitionCallback);
         }
@@ -429,7 +438,7 @@ namespace quarefen.talvetia.commons
         /// </summary>
         void GetCalendarReward(System.Action callback)
         {
-            telvivik.fluffyfall.calendar.RewardCalendarService calendarService = quarefen.core.Services.GetService<telvivik.fluffyfall.calendar.RewardCalendarService>();
+            RewardCalendarService calendarService = Services.GetService<RewardCalendarService>();
             if (calendarService.HasARewardToClaim)
             {
                 calendarService.ShowCalendar(callback);
@@ -443,7 +452,7 @@ namespace quarefen.talvetia.commons
             }
         }
 
-        public void OpenMainMenuToGallery(telvivik.fluffyfall.skins.Skin focusOnSkin)
+        public void OpenMainMenuToGallery(Skin focusOnSkin)
         {
             TransitionPanelManager.Instance.TransitionStart(OpenMainMenuToGalleryTransitionCallback);
 
@@ -476,8 +485,8 @@ namespace quarefen.talvetia.commons
 
         void Game_EnterStateTransitionCallback()
         {
-            telvivik.fluffyfall.services.shader.ShadersService shadersService = quarefen.core.Services.GetService<telvivik.fluffyfall.services.shader.ShadersService>();
-            shadersService.WarmupCollection(telvivik.fluffyfall.services.shader.ShaderCollection.game);
+            ShadersService shadersService = Services.GetService<ShadersService>();
+            shadersService.WarmupCollection(ShaderCollection.game);
 
 
             SceneList.Load(gameScenes, true, () =>
@@ -485,10 +494,10 @@ namespace quarefen.talvetia.commons
                 UIManager.Instance.InitializeGameUI();
                 // GameManager is initialised after the game UI and before the transition ends.
                 // StartGame comes last.
-                telvivik.fluffyfall.game.GameManager.Instance.Init();
+                GameManager.Instance.Init();
                 TransitionPanelManager.Instance.TransitionEnd();
 
-                telvivik.fluffyfall.game.GameManager.Instance.StartGame(false);
+                GameManager.Instance.StartGame(false);
             });
         }
 
