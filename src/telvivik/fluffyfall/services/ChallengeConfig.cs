@@ -7,6 +7,7 @@ using telvivik.fluffyfall.services.save;
 using telvivik.fluffyfall.services.save.v1_0_13;
 using telvivik.fluffyfall.skins;
 using quarefen.core.remote;
+using quarefen.tools.editortools;
 using telvivik.fluffyfall.luckyspin;
 using System;
 using System.Collections.Generic;
@@ -24,7 +25,7 @@ namespace telvivik.fluffyfall.services
     {
         [Header("Config")]
         public string name;
-        [quarefen.tools.editortools.GUID]
+        [GUID]
         public string id;
         public bool isEnabled;
         /// <summary>
@@ -45,9 +46,9 @@ namespace telvivik.fluffyfall.services
         /// <summary>
         /// Skin name and id are only shown in the inspector when setSkin is ticked.
         /// </summary>
-        [quarefen.tools.editortools.ActivatedBy("setSkin")]
+        [ActivatedBy("setSkin")]
         public string challengeSkinName;
-        [quarefen.tools.editortools.ActivatedBy("setSkin")]
+        [ActivatedBy("setSkin")]
         public string challengeSkinId;
 
         [Header("Reward")]
@@ -56,7 +57,7 @@ namespace telvivik.fluffyfall.services
         /// <summary>
         /// Only meaningful when rewardAFluffy is set.
         /// </summary>
-        [quarefen.tools.editortools.ActivatedBy("rewardAFluffy")]
+        [ActivatedBy("rewardAFluffy")]
         public string fluffyRewardGUID;
 
         [Header("Gameplay Addons")]

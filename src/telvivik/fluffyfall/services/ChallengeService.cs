@@ -113,7 +113,7 @@ namespace telvivik.fluffyfall.services
         /// </summary>
         private Challenge GetTodayChallenge()
         {
-            ChallengesRemoteData challengeRemoteData = quarefen.core.remote.RemoteModels.GetRemoteModel<telvivik.fluffyfall.challenges.ChallengesRemoteData>();
+            ChallengesRemoteData challengeRemoteData = RemoteModels.GetRemoteModel<ChallengesRemoteData>();
             DateTime challengeStartDate;
             // If parsing fails, the start date stays DateTime.MinValue and the day count becomes
             // very large, but the modulo still keeps the index in range.

@@ -30,7 +30,7 @@ namespace telvivik.fluffyfall.services
         {
             get
             {
-                ChallengesRemoteData challengeRemoteData = quarefen.core.remote.RemoteModels.GetRemoteModel<telvivik.fluffyfall.challenges.ChallengesRemoteData>();
+                ChallengesRemoteData challengeRemoteData = RemoteModels.GetRemoteModel<ChallengesRemoteData>();
                 return challengeRemoteData.ChallengeStartNumberOfLife;
             }
         }
@@ -42,7 +42,7 @@ namespace telvivik.fluffyfall.services
         {
             get
             {
-                ChallengesRemoteData challengeRemoteData = quarefen.core.remote.RemoteModels.GetRemoteModel<telvivik.fluffyfall.challenges.ChallengesRemoteData>();
+                ChallengesRemoteData challengeRemoteData = RemoteModels.GetRemoteModel<ChallengesRemoteData>();
                 return challengeRemoteData.ChallengeRestoreLifeDelay;
             }
         }

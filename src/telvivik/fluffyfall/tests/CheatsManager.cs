@@ -1,4 +1,6 @@
 using UnityEngine;
+using quarefen.core;
+using telvivik.fluffyfall.services.save;
 
 namespace telvivik.fluffyfall.tests
 {
@@ -11,7 +13,7 @@ namespace telvivik.fluffyfall.tests
 
         void Awake()
         {
-            saveService = quarefen.core.Services.GetService<services.save.SaveService>();
+            saveService = Services.GetService<SaveService>();
         }
 
         public void Update()

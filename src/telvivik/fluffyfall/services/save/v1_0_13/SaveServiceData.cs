@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using quarefen.core;
+using quarefen.services.analytics;
+using telvivik.fluffyfall.analytics;
 using telvivik.fluffyfall.data;
 using System;
 using quarefen.tools.editortools;
@@ -93,7 +95,7 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
         {
             // The cast yields null if the session event is a different type, and the next line
             // then throws.
-            var sessionEvent = quarefen.core.Services.GetService<quarefen.services.analytics.AnalyticsService>().SessionEvent as telvivik.fluffyfall.analytics.SessionEvent;
+            var sessionEvent = Services.GetService<AnalyticsService>().SessionEvent as SessionEvent;
             sessionEvent.goldWon += amount;
             MissionsAndAchievementsManager.Instance.OnWinGold(amount);
 
@@ -110,7 +112,7 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
         public void RemoveGold(int amount)
         {
 
-            var sessionEvent = quarefen.core.Services.GetService<quarefen.services.analytics.AnalyticsService>().SessionEvent as telvivik.fluffyfall.analytics.SessionEvent;
+            var sessionEvent = Services.GetService<AnalyticsService>().SessionEvent as SessionEvent;
             sessionEvent.goldSpent += amount;
             content.gold -= amount;
         }
@@ -119,7 +121,7 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
         #region GATCHA
         public void RollGatcha()
         {
-            var sessionEvent = quarefen.core.Services.GetService<quarefen.services.analytics.AnalyticsService>().SessionEvent as telvivik.fluffyfall.analytics.SessionEvent;
+            var sessionEvent = Services.GetService<AnalyticsService>().SessionEvent as SessionEvent;
             sessionEvent.gatchaCount++;
             content.gatchaTurns++;
         }
@@ -322,7 +324,7 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
             {
                 AddNewSkin(skin, isShiny, isFromIAP);
                 MissionsAndAchievementsManager.Instance.OnWinSkin();
-                var sessionEvent = quarefen.core.Services.GetService<quarefen.services.analytics.AnalyticsService>().SessionEvent as telvivik.fluffyfall.analytics.SessionEvent;
+                var sessionEvent = Services.GetService<AnalyticsService>().SessionEvent as SessionEvent;
                 sessionEvent.newFluffiesCount++;
                 return true;
             }
@@ -333,7 +335,7 @@ namespace telvivik.fluffyfall.services.save.v1_0_13
                 if (isShiny && !skin.IsShiny)
                 {
                     this.SetSkinShiny(skin);
-                    var sessionEvent = quarefen.core.Services.GetService<quarefen.services.analytics.AnalyticsService>().SessionEvent as telvivik.fluffyfall.analytics.SessionEvent;
+                    var sessionEvent = Services.GetService<AnalyticsService>().SessionEvent as SessionEvent;
                     sessionEvent.newShinysCount++;
                     return true;
                 }
