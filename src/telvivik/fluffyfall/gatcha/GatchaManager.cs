@@ -1,4 +1,6 @@
 using quarefen.core;
+using System.Collections.Generic;
+using telvivik.fluffyfall.services;
 using quarefen.services.analytics;
 using telvivik.fluffyfall.ads;
 using telvivik.fluffyfall.analytics;
@@ -61,7 +63,7 @@ namespace telvivik.fluffyfall.gatcha
 
         private Animator machineAnimator;
 
-        telvivik.fluffyfall.skins.Skin previouslyWonSkin;
+        Skin previouslyWonSkin;
 
         public GameObject ShinyParticle;
 
@@ -163,11 +165,11 @@ namespace telvivik.fluffyfall.gatcha
         /// price taken unless free. Returns whether it is new or newly shiny; the retry flags
         /// remember what ReleaseFluffy must take back.
         /// </summary>
-        public bool GlassClicked(out telvivik.fluffyfall.skins.Skin skin, bool free, out bool isNew, out bool isShiny, telvivik.fluffyfall.skins.Skin previous)
+        public bool GlassClicked(out Skin skin, bool free, out bool isNew, out bool isShiny, Skin previous)
         {
-            var saveService = quarefen.core.Services.GetService<SaveService>();
-            skin = quarefen.core.Services.GetService<telvivik.fluffyfall.services.RandomSkinService>().PickRandomSkin(out isShiny,
-                excludedSkins: previous != null ? new System.Collections.Generic.List<telvivik.fluffyfall.skins.Skin> { previous } : null);
+            var saveService = Services.GetService<SaveService>();
+            skin = Services.GetService<RandomSkinService>().PickRandomSkin(out isShiny,
+                excludedSkins: previous != null ? new List<Skin> { previous } : null);
             isNew = !skin.IsOwned;
             if (!free)
             {
@@ -196,9 +198,9 @@ namespace telvivik.fluffyfall.gatcha
             machineAnimator.SetTrigger(OK);
         }
 
-        public void ReleaseFluffy(telvivik.fluffyfall.skins.Skin skin)
+        public void ReleaseFluffy(Skin skin)
         {
-            var saveService = quarefen.core.Services.GetService<SaveService>();
+            var saveService = Services.GetService<SaveService>();
             // A retry takes back the previous result: the whole skin is removed if it was new,
             // otherwise only its shiny state. Only the removal branch saves to disk.
             if (removefluffyWhenRetry)

@@ -27,7 +27,7 @@ namespace telvivik.fluffyfall.gatcha
         [SerializeField]
         private Animator menuAnimator;
         [SerializeField]
-        private telvivik.fluffyfall.ui.GalleryControlPanel controlPanel;
+        private GalleryControlPanel controlPanel;
         [SerializeField]
         private GatchaManager gatchaManager;
 
@@ -37,7 +37,7 @@ namespace telvivik.fluffyfall.gatcha
         GatchaEvent gatchaEvent = null;
         PointcutEvent goldPointcutEvent = null;
 
-        telvivik.fluffyfall.skins.Skin previousSlyWonWin;
+        telvivik.fluffyfall.skins.Skin previouslyWonSkin;
 
         [Header("Gold")]
         [SerializeField]
@@ -98,7 +98,7 @@ namespace telvivik.fluffyfall.gatcha
                 gatchaEvent.isFree = freeGatcha;
             }
 
-            previousSlyWonWin = previousSkin;
+            previouslyWonSkin = previousSkin;
 
             isPerformingGatchaAnim = false;
             this.freeGatcha = freeGatcha;
@@ -560,7 +560,7 @@ namespace telvivik.fluffyfall.gatcha
 
             bool isNew, isShiny;
 
-            isNewOrNewlyShiny = gatchaManager.GlassClicked(out wonSkin, freeGatcha, out isNew, out isShiny, previousSlyWonWin);
+            isNewOrNewlyShiny = gatchaManager.GlassClicked(out wonSkin, freeGatcha, out isNew, out isShiny, previouslyWonSkin);
 
             GatchaCoroutine = StartCoroutine(FlushCompleted(isNewOrNewlyShiny));
 

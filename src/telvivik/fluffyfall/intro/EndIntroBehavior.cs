@@ -11,8 +11,7 @@ namespace telvivik.fluffyfall.intro
         /// </summary>
         public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
-            IntroController tmp = GameObject.FindObjectOfType<IntroController>();
-            tmp.TriggerIntroEnd();
+            GameObject.FindObjectOfType<IntroController>().TriggerIntroEnd();
         }
     }
 }

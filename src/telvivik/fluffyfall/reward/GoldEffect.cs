@@ -78,7 +78,7 @@ namespace telvivik.fluffyfall.reward
             // Capped at 60 coins; 0 or negative spawns none.
             for (int i = 0; i < Mathf.Clamp(goldNumber, 0, 60); i++)
             {
-                GameObject go = Instantiate(GoldPrefab, transform.position, Quaternion.identity) as GameObject;
+                GameObject go = Instantiate(GoldPrefab, transform.position, Quaternion.identity);
 
                 if (i != 0)
                 {

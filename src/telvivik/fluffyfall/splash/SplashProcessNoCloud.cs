@@ -102,7 +102,7 @@ namespace telvivik.fluffyfall.splash
             GlobalData globalSave = saveService.Global;
             // Read right after FetchAll was started, so it may still hold default or cached
             // values.
-            GDPRRemoteData gdprRemoteData = global::quarefen.core.remote.RemoteModels.GetRemoteModel<GDPRRemoteData>();
+            GDPRRemoteData gdprRemoteData = RemoteModels.GetRemoteModel<GDPRRemoteData>();
 
             // The terms popup comes first; accepting it also records GDPR as accepted when the
             // remote flag is on, so the GDPR popup is not shown as well.
@@ -141,8 +141,8 @@ namespace telvivik.fluffyfall.splash
 
         private void InitRemoteSettings_EnterState()
         {
-            global::quarefen.core.remote.RemoteModels.FetchAll();
-            this.DelayInvoke(delegate { SetState(SplashProcessState.LegalStep); }, 0.2f);
+            RemoteModels.FetchAll();
+            this.DelayInvoke(delegate { SetState(SplashProcessState.LegalStep); }, SPLASH_BREATH_TIME);
         }
 
         private void InitAds_EnterState()

@@ -163,7 +163,7 @@ namespace telvivik.fluffyfall.ui
         /// </summary>
         private void Start()
         {
-            saveService = quarefen.core.Services.GetService<SaveService>();
+            saveService = Services.GetService<SaveService>();
 
             dailyReward = RewardsManager.Instance.GetReward(DAILY_REWARD);
 
@@ -246,7 +246,7 @@ namespace telvivik.fluffyfall.ui
             // acted on. It is sent as it stands, with triggered and skipped untouched, before the
             // next build can replace it.
             if(pointcutEvent != null){
-                quarefen.core.Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
+                Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
             }
             pointcutEvent = null;
 
@@ -938,7 +938,7 @@ namespace telvivik.fluffyfall.ui
         private void PlayAgain()
         {
             if(pointcutEvent != null){
-                quarefen.core.Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
+                Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
                 pointcutEvent = null;
             }
 
@@ -950,7 +950,7 @@ namespace telvivik.fluffyfall.ui
         private void BackToMenu()
         {
             if(pointcutEvent != null){
-                quarefen.core.Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
+                Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
                 pointcutEvent = null;
             }
 
@@ -981,7 +981,7 @@ namespace telvivik.fluffyfall.ui
                         if(pointcutEvent != null){
                             pointcutEvent.triggered = true;
                             pointcutEvent.skipped = false;
-                            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
+                            Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
                             pointcutEvent = null;
                         }
 
@@ -1005,7 +1005,7 @@ namespace telvivik.fluffyfall.ui
                         if(pointcutEvent != null){
                             pointcutEvent.triggered = true;
                             pointcutEvent.skipped = true;
-                            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
+                            Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
                             pointcutEvent = null;
                         }
 
@@ -1088,7 +1088,7 @@ namespace telvivik.fluffyfall.ui
                         if(pointcutEvent != null){
                             pointcutEvent.triggered = true;
                             pointcutEvent.skipped = false;
-                            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
+                            Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
                             pointcutEvent = null;
                         }
 
@@ -1111,7 +1111,7 @@ namespace telvivik.fluffyfall.ui
                         if(pointcutEvent != null){
                             pointcutEvent.triggered = true;
                             pointcutEvent.skipped = true;
-                            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
+                            Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
                             pointcutEvent = null;
                         }
 
@@ -1176,7 +1176,7 @@ namespace telvivik.fluffyfall.ui
                 {
                     //TRACK ANALYTICS - NO WIN
                     pointcutEvent = null; //PREVENT SENDING POINTCUT EVENT
-                    quarefen.core.Services.GetService<AnalyticsService>().SendEvent(new SpinEvent(){ doubled = false, goldWon = 0, rewardType = "Gatcha" });
+                    Services.GetService<AnalyticsService>().SendEvent(new SpinEvent(){ doubled = false, goldWon = 0, rewardType = "Gatcha" });
 
                     ApplicationManager.Instance.OpenFreeGatcha();
                 }
@@ -1187,12 +1187,12 @@ namespace telvivik.fluffyfall.ui
                 else
                 {
                     if(pointcutEvent != null){
-                        quarefen.core.Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
+                        Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
                         pointcutEvent = null;
                     }
 
                     //TRACK ANALYTICS - GOLD WIN 
-                    quarefen.core.Services.GetService<AnalyticsService>().SendEvent(new SpinEvent(){ doubled = false, goldWon = (int)spinRward, rewardType = "Gold" });
+                    Services.GetService<AnalyticsService>().SendEvent(new SpinEvent(){ doubled = false, goldWon = (int)spinRward, rewardType = "Gold" });
 
                     // These flags move the rebuild to the time-to-reward branch instead of
                     // offering the reward again.
@@ -1243,12 +1243,12 @@ namespace telvivik.fluffyfall.ui
                     if (success)
                     {
                         //TRACK ANALYTICS - SEEN AD 
-                        quarefen.core.Services.GetService<AnalyticsService>().SendEvent(new SpinEvent(){ doubled = true, goldWon = (int)reward * 2, rewardType = "Gold" });
+                        Services.GetService<AnalyticsService>().SendEvent(new SpinEvent(){ doubled = true, goldWon = (int)reward * 2, rewardType = "Gold" });
 
                         if(pointcutEvent != null){
                             pointcutEvent.triggered = true;
                             pointcutEvent.skipped = false;
-                            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
+                            Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
                             pointcutEvent = null;
                         }
 
@@ -1272,12 +1272,12 @@ namespace telvivik.fluffyfall.ui
                     else
                     {
                         //TRACK ANALYTICS - SKIP AD 
-                        quarefen.core.Services.GetService<AnalyticsService>().SendEvent(new SpinEvent(){ doubled = false, goldWon = (int)reward, rewardType = "Gold" });
+                        Services.GetService<AnalyticsService>().SendEvent(new SpinEvent(){ doubled = false, goldWon = (int)reward, rewardType = "Gold" });
 
                         if(pointcutEvent != null){
                             pointcutEvent.triggered = true;
                             pointcutEvent.skipped = true;
-                            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
+                            Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
                             pointcutEvent = null;
                         }
 
@@ -1298,7 +1298,7 @@ namespace telvivik.fluffyfall.ui
                     () =>
                 {
                  //TRACK ANALYTICS - SKIP AD
-                    quarefen.core.Services.GetService<AnalyticsService>().SendEvent(new SpinEvent(){ doubled = false, goldWon = (int)reward, rewardType = "Gold" });
+                    Services.GetService<AnalyticsService>().SendEvent(new SpinEvent(){ doubled = false, goldWon = (int)reward, rewardType = "Gold" });
 
 
                     parameters.dailyRewardConsumed = true;
@@ -1353,12 +1353,12 @@ namespace telvivik.fluffyfall.ui
                     {
                         LuckyCardLauncher.LaunchMiniGame((SpinReward reward) =>
                         {
-                            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(new CardsEvent(){ goldWon = (int)reward });
+                            Services.GetService<AnalyticsService>().SendEvent(new CardsEvent(){ goldWon = (int)reward });
 
                             if(pointcutEvent != null){
                                 pointcutEvent.triggered = true;
                                 pointcutEvent.skipped = false;
-                                quarefen.core.Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
+                                Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
                                 pointcutEvent = null;
                             }
 
@@ -1407,7 +1407,7 @@ namespace telvivik.fluffyfall.ui
                         if(pointcutEvent != null){
                             pointcutEvent.triggered = true;
                             pointcutEvent.skipped = true;
-                            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
+                            Services.GetService<AnalyticsService>().SendEvent(pointcutEvent);
                             pointcutEvent = null;
                         }
 

@@ -69,7 +69,7 @@ namespace telvivik.fluffyfall.ui {
             string att = string.Empty;
             // One line for each attribute.
             foreach(var item in skin.attributes)
-                att += (att.Length > 0 ? "\n" : string.Empty) + telvivik.fluffyfall.data.DataManager.Instance.Translation[item.GetText ()];
+                att += (att.Length > 0 ? "\n" : string.Empty) + DataManager.Instance.Translation[item.GetText ()];
             descriptionName.text = att;
 
             switch(skin.rarity) {

@@ -94,7 +94,7 @@ namespace telvivik.fluffyfall.ui
 
         void Start()
         {
-            saveService = quarefen.core.Services.GetService<SaveService>();
+            saveService = Services.GetService<SaveService>();
 
             // Back first closes the credits tab if it is open, and only leaves the menu from the
             // settings tab.
