@@ -145,7 +145,7 @@ namespace telvivik.fluffyfall.game
             DestroySkinEffects();
             foreach (GameObject effect in skin.effects)
             {
-                skinEffects.Add((GameObject)Instantiate(effect, transform, false));
+                skinEffects.Add(Instantiate(effect, transform, false));
             }
         }
 

@@ -603,7 +603,7 @@ public class GameManager : MonoBehaviour
         gameEvent.score = (int)currentScore;
         // Assumes the service's session event is a SessionEvent; any other type gives null and the
         // next line throws.
-        SessionEvent sessionEvent = (object)analyticsService.SessionEvent as SessionEvent;
+        SessionEvent sessionEvent = analyticsService.SessionEvent as SessionEvent;
         sessionEvent.gamesCount++;
 
         analyticsService.SendEvent(gameEvent);

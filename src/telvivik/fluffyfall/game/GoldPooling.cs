@@ -53,17 +53,17 @@ public class GoldPooling : MonoBehaviour {
     // ==================================================================
 
     void InstanciateGold() {
-        GoldCollider coldCollider = Instantiate(goldTemplate, transform, false);
+        GoldCollider goldCollider = Instantiate(goldTemplate, transform, false);
         // The handler stays on for the collider's whole life; instances are reused, never
         // destroyed.
-        coldCollider.OnGoldCollected += () =>
+        goldCollider.OnGoldCollected += () =>
         {
             if(OnGoldCollected != null)
             {
                 OnGoldCollected.Invoke();
             }
         };
-        golds.Push(coldCollider);
+        golds.Push(goldCollider);
     }
 
     // Request a gold from the pool. If none available, create one

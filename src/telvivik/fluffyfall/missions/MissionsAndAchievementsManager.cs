@@ -1047,7 +1047,7 @@ namespace telvivik.fluffyfall.missions
 				GlobalAchievementsObjectiveSave globalAchievements = saveService.Save.GlobalAchievementsObjectivesSave;
 				if (!globalAchievements.deaths.Contains(type)) {
 					globalAchievements.deaths.Add (type);
-					data.save.progress = (float)globalAchievements.deaths.Count;
+					data.save.progress = globalAchievements.deaths.Count;
 					data.UpdateCompletion (true);
 				}
 			};
