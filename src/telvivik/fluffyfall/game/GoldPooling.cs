@@ -77,8 +77,7 @@ public class GoldPooling : MonoBehaviour {
 
         if (!forceGold) {
             float currentRand = UnityEngine.Random.value;
-            float currentProba = 0;
-            currentProba = GameManager.Instance.CurrentGameplay.goldPopProbability;
+            float currentProba = GameManager.Instance.CurrentGameplay.goldPopProbability;
 
             if (saveService.Save.Skin.HasAttribute(Attribute.goldProbaUp))
             {
