@@ -1,5 +1,7 @@
 using UnityEngine;
 using telvivik.fluffyfall.data;
+using quarefen.core;
+using telvivik.fluffyfall.services.save;
 
 namespace telvivik.fluffyfall.calendar
 {
@@ -28,8 +30,8 @@ namespace telvivik.fluffyfall.calendar
         private void OnEnable()
         {
             var lastPictime = System.DateTime.Now.AddDays(lastPickInDays);
-            quarefen.core.Services.GetService<telvivik.fluffyfall.services.save.SaveService>().Save.UpdateLastClaimDate(lastPictime);
-            quarefen.core.Services.GetService<telvivik.fluffyfall.services.save.SaveService>().Save.SetRewardIndex(LastPickIndex);
+            Services.GetService<SaveService>().Save.UpdateLastClaimDate(lastPictime);
+            Services.GetService<SaveService>().Save.SetRewardIndex(LastPickIndex);
 
             manager.Show();
         }

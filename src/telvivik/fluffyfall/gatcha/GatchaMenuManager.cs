@@ -12,6 +12,8 @@ using UnityEngine.UI;
 using quarefen.tools.networking;
 using quarefen.talvetia.commons;
 using telvivik.fluffyfall.data;
+using quarefen.core;
+using telvivik.fluffyfall.skins;
 
 namespace telvivik.fluffyfall.gatcha
 {
@@ -37,7 +39,7 @@ namespace telvivik.fluffyfall.gatcha
         GatchaEvent gatchaEvent = null;
         PointcutEvent goldPointcutEvent = null;
 
-        telvivik.fluffyfall.skins.Skin previouslyWonSkin;
+        Skin previouslyWonSkin;
 
         [Header("Gold")]
         [SerializeField]
@@ -76,7 +78,7 @@ namespace telvivik.fluffyfall.gatcha
         bool isPerformingGatchaAnim = false;
         bool freeGatcha = false;
         bool canRetry = false;
-        telvivik.fluffyfall.skins.Skin wonSkin;
+        Skin wonSkin;
 
         Coroutine updateCoroutine;
         Coroutine removeGoldCoroutine;
@@ -86,9 +88,9 @@ namespace telvivik.fluffyfall.gatcha
         {
         }
 
-        public void Init(bool freeGatcha = false, bool canRetry = true, bool FTUE = false, telvivik.fluffyfall.skins.Skin previousSkin = null)
+        public void Init(bool freeGatcha = false, bool canRetry = true, bool FTUE = false, Skin previousSkin = null)
         {
-            saveService = quarefen.core.Services.GetService<SaveService>();
+            saveService = Services.GetService<SaveService>();
 
             // Only created when null, so a retry's Init keeps the same event and the second result
             // is added to the first pull's record.
@@ -399,7 +401,7 @@ namespace telvivik.fluffyfall.gatcha
                         {
                             goldPointcutEvent.skipped = false;
                             goldPointcutEvent.triggered = true;
-                            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(goldPointcutEvent);
+                            Services.GetService<AnalyticsService>().SendEvent(goldPointcutEvent);
                         }
 
                         // Cleared after sending so later navigation does not report the same
@@ -408,7 +410,7 @@ namespace telvivik.fluffyfall.gatcha
 
                         LuckyCardLauncher.LaunchMiniGame(reward =>
                         {
-                            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(new CardsEvent()
+                            Services.GetService<AnalyticsService>().SendEvent(new CardsEvent()
                             {
                                 goldWon = (int)reward,
                             });
@@ -457,7 +459,7 @@ namespace telvivik.fluffyfall.gatcha
                         {
                             goldPointcutEvent.skipped = true;
                             goldPointcutEvent.triggered = true;
-                            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(goldPointcutEvent);
+                            Services.GetService<AnalyticsService>().SendEvent(goldPointcutEvent);
                         }
 
                         goldPointcutEvent = null;
@@ -491,20 +493,20 @@ namespace telvivik.fluffyfall.gatcha
 
             if (goldPointcutEvent != null)
             {
-                quarefen.core.Services.GetService<AnalyticsService>().SendEvent(goldPointcutEvent);
+                Services.GetService<AnalyticsService>().SendEvent(goldPointcutEvent);
             }
 
             ApplicationManager.Instance.LoadMainMenu();
         }
 
-        private void GoToGallery(telvivik.fluffyfall.skins.Skin skin)
+        private void GoToGallery(Skin skin)
         {
             if (goldPointcutEvent != null)
             {
-                quarefen.core.Services.GetService<AnalyticsService>().SendEvent(goldPointcutEvent);
+                Services.GetService<AnalyticsService>().SendEvent(goldPointcutEvent);
             }
 
-            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(gatchaEvent);
+            Services.GetService<AnalyticsService>().SendEvent(gatchaEvent);
 
             ApplicationManager.Instance.OpenMainMenuToGallery(skin);
         }
@@ -597,10 +599,10 @@ namespace telvivik.fluffyfall.gatcha
         {
             if (goldPointcutEvent != null)
             {
-                quarefen.core.Services.GetService<AnalyticsService>().SendEvent(goldPointcutEvent);
+                Services.GetService<AnalyticsService>().SendEvent(goldPointcutEvent);
             }
 
-            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(gatchaEvent);
+            Services.GetService<AnalyticsService>().SendEvent(gatchaEvent);
             // Nulled after sending so the next Init starts a new event.
             gatchaEvent = null;
 
@@ -626,14 +628,14 @@ namespace telvivik.fluffyfall.gatcha
             Init(true, false, false, wonSkin);
         }
 
-        void UseSkinAndPlay(telvivik.fluffyfall.skins.Skin wonskin)
+        void UseSkinAndPlay(Skin wonskin)
         {
             if (goldPointcutEvent != null)
             {
-                quarefen.core.Services.GetService<AnalyticsService>().SendEvent(goldPointcutEvent);
+                Services.GetService<AnalyticsService>().SendEvent(goldPointcutEvent);
             }
 
-            quarefen.core.Services.GetService<AnalyticsService>().SendEvent(gatchaEvent);
+            Services.GetService<AnalyticsService>().SendEvent(gatchaEvent);
             gatchaEvent = null;
 
             // Uses the wonSkin field rather than the parameter; both hold the same skin here.

@@ -9,6 +9,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using quarefen.core;
 using Attribute = telvivik.fluffyfall.skins.Attribute;
 
 namespace telvivik.fluffyfall.ui
@@ -126,7 +127,7 @@ namespace telvivik.fluffyfall.ui
             restartButton.onClick.AddListener(() => { DoRestart(); });
             quitButton.onClick.AddListener(() => { DoQuit(); });
             // Seeds best score, gold and skin bonus indicators from the saved state once at start.
-            var saveService = quarefen.core.Services.GetService<SaveService>();
+            var saveService = Services.GetService<SaveService>();
             scoreText.BestScore = saveService.Save.BestScore;
             scoreText.Gold = saveService.Save.Gold;
             scoreText.DisplayMoreGold(saveService.Save.Skin.HasAttribute(Attribute.goldProbaUp));

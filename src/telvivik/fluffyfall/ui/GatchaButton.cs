@@ -6,6 +6,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
+using quarefen.core;
 
 namespace telvivik.fluffyfall.ui
 {
@@ -77,7 +78,7 @@ namespace telvivik.fluffyfall.ui
 
         public void Show()
         {
-            SaveService saveService = quarefen.core.Services.GetService<SaveService>();
+            SaveService saveService = Services.GetService<SaveService>();
 
             // Shown again in case an earlier call hid it for want of gold; the branches below
             // hide it again if that still holds.

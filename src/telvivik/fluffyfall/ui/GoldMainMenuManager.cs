@@ -2,6 +2,7 @@ using telvivik.fluffyfall.services.save;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
+using quarefen.core;
 
 namespace telvivik.fluffyfall.ui
 {
@@ -15,14 +16,14 @@ namespace telvivik.fluffyfall.ui
         // Use this for initialization
         void Awake()
         {
-            SaveService saveService = quarefen.core.Services.GetService<SaveService>();
+            SaveService saveService = Services.GetService<SaveService>();
             Text tex = GetComponentInChildren<Text>();
             tex.text = saveService.Save.Gold.ToString() + " G";
         }
 
         public void UpdateGold()
         {
-            SaveService saveService = quarefen.core.Services.GetService<SaveService>();
+            SaveService saveService = Services.GetService<SaveService>();
             Text tex = GetComponentInChildren<Text>();
             tex.text = saveService.Save.Gold.ToString() + " G";
         }
@@ -44,7 +45,7 @@ namespace telvivik.fluffyfall.ui
         /// </summary>
         IEnumerator AddGoldsCoroutine(int golds)
         {
-            SaveService saveService = quarefen.core.Services.GetService<SaveService>();
+            SaveService saveService = Services.GetService<SaveService>();
             int oldValue = saveService.Save.Gold - golds;
             for (int i = 1; i <= golds; i++)
             {

@@ -1,6 +1,8 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
+using quarefen.core;
+using telvivik.fluffyfall.services.save;
 
 namespace telvivik.fluffyfall.ui
 {
@@ -51,7 +53,7 @@ namespace telvivik.fluffyfall.ui
                 // This check runs after the max check, so a 0 assignment always ends with the
                 // saved value, even if that is lower than the current best.
                 if (scoreValue == 0)
-                    BestScore = quarefen.core.Services.GetService<services.save.SaveService>().Save.BestScore;
+                    BestScore = Services.GetService<SaveService>().Save.BestScore;
 
                 UpdateScore();
             }

@@ -3,6 +3,7 @@ using quarefen.core;
 using telvivik.fluffyfall.reward;
 using System;
 using telvivik.fluffyfall.calendar;
+using quarefen.talvetia.commons;
 
 namespace telvivik.fluffyfall.ui
 {
@@ -420,7 +421,7 @@ namespace telvivik.fluffyfall.ui
 		{
 			if (Input.GetKeyUp (KeyCode.Escape) && this.canBackButton)
 			{
-				quarefen.talvetia.commons.ApplicationManager.Instance.LoadMainMenu();
+				ApplicationManager.Instance.LoadMainMenu();
 			}
 		}
 
