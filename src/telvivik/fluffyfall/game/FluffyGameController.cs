@@ -12,6 +12,8 @@ using telvivik.fluffyfall.missions;
 using telvivik.fluffyfall.skins;
 
 using DG.Tweening;
+using quarefen.core;
+using telvivik.fluffyfall.services.save;
 
 using Attribute = telvivik.fluffyfall.skins.Attribute;
 
@@ -200,7 +202,7 @@ namespace telvivik.fluffyfall.game {
 			fluffySource = GetComponent<AudioSource>();
 
 			appearance = GetComponent<FluffyAppearanceController>();
-			saveService = quarefen.core.Services.GetService<services.save.SaveService>();
+			saveService = Services.GetService<SaveService>();
 
 			bonesInitialRotation.Clear();
 

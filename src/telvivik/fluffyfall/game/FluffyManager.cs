@@ -1,9 +1,10 @@
 using System.Collections;
 
 using UnityEngine;
+using quarefen.core;
 
 namespace telvivik.fluffyfall.game { 
-	public class FluffyManager : quarefen.core.StateMachine<FluffyState> {
+	public class FluffyManager : StateMachine<FluffyState> {
 		private FluffyGameController gameController;
 		private FluffyIdleController idleController;
 		private FluffyAppearanceController appearance;
