@@ -10,12 +10,10 @@ public class UIDebug : MonoBehaviour
     {
         RectTransform RectTransform = GetComponent<RectTransform>();
 
-        float pos = 0;
-
         float ratio = (float)Screen.height / (float)Screen.width;
 
         // Lerp clamps the t value, so x stays between 750 and -4500.
-        pos = Mathf.Lerp(750, -4500, ratio / 10);
+        float pos = Mathf.Lerp(750, -4500, ratio / 10);
 
         RectTransform.localPosition = new Vector3(pos, RectTransform.localPosition.y, RectTransform.localPosition.z);
     }

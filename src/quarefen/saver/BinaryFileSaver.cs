@@ -42,7 +42,6 @@ namespace quarefen.saver {
 		protected override void DoSave (MonoBehaviour sceneObject, T data, string filepath, Action<bool> callback) 
 		{
 			Debug.Log ("BINARY SAVER :: SAVING TO FILE : " + filepath);
-			string jsonData = JsonUtility.ToJson (data);
 			bool success = false;
 			try {
 				using (FileStream file = File.Create(filepath)) {
