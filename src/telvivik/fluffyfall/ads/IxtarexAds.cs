@@ -138,14 +138,7 @@ namespace telvivik.fluffyfall.ads
             }
             finally
             {
-                // Cleared before the call, so each caller gets one result and a new request made
-                // from the callback keeps its own.
-                Action<bool> callback = callbackAction;
-                callbackAction = null;
-                if (callback != null)
-                {
-                    callback.Invoke(shouldReward);
-                }
+                InvokeCallback(shouldReward);
 				canBackButton = false;
                 AdClosing();
             }
@@ -188,12 +181,7 @@ namespace telvivik.fluffyfall.ads
             finally
             {
                 shouldReward = false;
-                Action<bool> callback = callbackAction;
-                callbackAction = null;
-                if (callback != null)
-                {
-                    callback.Invoke(false);
-                }
+                InvokeCallback(false);
 				canBackButton = false;
                 // Calls the parameterless overload, not this SDK callback.
                 AdWillNotDisplay();
@@ -204,11 +192,20 @@ namespace telvivik.fluffyfall.ads
         {
             Kilogger.Debug(String.Format("OnError errorCode:{0} errorMessage:{1}", errorCode, errorMessage));
             shouldReward = false;
+            InvokeCallback(false);
+        }
+
+        /// <summary>
+        /// Cleared before the call, so each caller gets one result and a new request made from the
+        /// callback keeps its own.
+        /// </summary>
+        private void InvokeCallback(bool rewarded)
+        {
             Action<bool> callback = callbackAction;
             callbackAction = null;
             if (callback != null)
             {
-                callback.Invoke(false);
+                callback.Invoke(rewarded);
             }
         }
 
